@@ -1,0 +1,30 @@
+using DorneNo.Model;
+using DorneNo.Model.Api;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace DorneNo.Repositories
+{
+    public class AdresPatientRepository : HttpRepository, IAddressesPatientRepository
+    {
+        private readonly IDorneNoApi _api;
+
+        public AdresPatientRepository(IDorneNoApi api)
+        {
+            _api = api;
+        }
+
+        /// <summary>
+        /// Returns the list as the API sends it; a failed call gives a Result with HasError set and
+        /// no content.
+        /// </summary>
+        public Task<Result<List<AdresPatient>>> FetchAddressesPatient(string patientSsin)
+        {
+            return Call(async () =>
+            {
+                var model = await _api.GetAdresPatient(patientSsin);
+                return model;
+            });
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using DorneNo.Model;
+using DorneNo.Model.Api;
+using DorneNo.Model.Common;
+using DorneNo.Model.Requests;
+using System.Threading.Tasks;
+
+namespace DorneNo.Repositories
+{
+    public class AllergieenRepository : HttpRepository, IAllergieenRepository
+    {
+        private readonly IDorneNoApi _api;
+
+        public AllergieenRepository(IDorneNoApi api)
+        {
+            _api = api;
+        }
+
+        public Task<Result<PagedResult<Allergie>>> FetchCurrentAllergies(string patientSsin, PaginatedRequest paginatedRequest)
+        {
+            return Call(async () =>
+            {
+                // This status literal is the only difference from the historical fetch; it goes to
+                // the API unchanged.
+                var models = await _api.GetAllergieen(patientSsin, "ACTUEEL", paginatedRequest);
+                return models;
+            });
+        }
+
+        public Task<Result<PagedResult<Allergie>>> FetchHistoricalAllergies(string patientSsin, PaginatedRequest paginatedRequest)
+        {
+            return Call(async () =>
+            {
+                var models = await _api.GetAllergieen(patientSsin, "HISTORIEK", paginatedRequest);
+                return models;
+            });
+        }
+
+        /// <summary>
+        /// limit goes to the API unchanged, and the result is a plain array, not a PagedResult.
+        /// </summary>
+        public Task<Result<Allergie[]>> FetchRelevantAllergies(string patientSsin, string securityDomain, int limit)
+        {
+            return Call(async () =>
+            {
+                var models = await _api.GetRelevantAllergies(patientSsin, securityDomain, limit);
+                return models;
+            });
+        }
+    }
+}

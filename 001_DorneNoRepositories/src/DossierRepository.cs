@@ -1,0 +1,65 @@
+using DorneNo.Model;
+using DorneNo.Model.Api;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace DorneNo.Repositories
+{
+    public class DossierRepository : HttpRepository, IDossierRepository
+    {
+        private readonly IDorneNoApi _api;
+
+        public DossierRepository(IDorneNoApi api)
+        {
+            _api = api;
+        }
+
+        public Task<Result<Dossier>> FetchDossier(string patientSsin)
+        {
+            return Call(async () =>
+            {
+                var model = await _api.GetDossier(patientSsin);
+                return model;
+            });
+        }
+
+        public Task<Result<List<DossierOnderdeel>>> FetchDossierOnderdelen(string patientSsin, string role)
+        {
+            // role is passed to the API unchanged alongside the patient.
+            return Call(async () =>
+            {
+                var models = await _api.GetDossieronderdelen(patientSsin, role);
+                return models;
+            });
+        }
+
+        public Task<Result<List<DossierOnderdeel>>> FetchDossierOndedelenAdmin()
+        {
+            // Admin variant: no patient or role filter is sent.
+            return Call(async () =>
+            {
+                var models = await _api.GetAllDossierOnderdelenAdmin();
+                return models;
+            });
+        }
+
+        public Task<Result<DossierRechten>> AllowAccessToPage(DossierRechten dossier)
+        {
+            // Returns the DossierRechten the API sends back, not the one passed in.
+            return Call(async () =>
+            {
+                var model = await _api.AllowAccessToPage(dossier);
+                return model;
+            });
+        }
+
+        public Task<Result> RemoveAccessToPage(string dossierId)
+        {
+            // Non-generic Call, so a 412 reply puts the server's own message in ErrorMessage.
+            return Call(async () =>
+            {
+                await _api.RemoveAccessToPage(dossierId);
+            });
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using DorneNo.Model;
+
+namespace DorneNo.Repositories
+{
+    public interface IExterneHulpverlenerRepository
+    {
+        /// <summary>
+        /// Fetches a patient's external care providers.
+        /// </summary>
+        Task<Result<ExterneHulpverlener>> FetchExterneHulpverleners(string patientSsin);
+    }
+}

@@ -1,0 +1,37 @@
+using System.Threading.Tasks;
+using DorneNo.Model;
+using DorneNo.Model.Api;
+
+namespace DorneNo.Repositories;
+
+public class ToegangsRechtenRepository : HttpRepository, IToegangsRechtenRepository
+{
+    private readonly IDorneNoApi _api;
+
+    public ToegangsRechtenRepository(IDorneNoApi api)
+    {
+        _api = api;
+    }
+
+    /// <summary>
+    /// Access rights are removed by patient SSIN, not by an id of their own.
+    /// </summary>
+    public Task<Result> RemoveToegangsRechten(string ssin)
+    {
+        return Call(async () =>
+        {
+            await _api.DeleteToegangsRechten(ssin);
+        });
+    }
+
+    /// <summary>
+    /// Returns the rights as the API sends them back after the update.
+    /// </summary>
+    public Task<Result<ToegangsRechten>> UpdateToegangsRechten(ToegangsRechten toegangsRechten)
+    {
+        return Call(async () =>
+        {
+            return await _api.UpdateToegangsRechten(toegangsRechten);
+        });
+    }
+}

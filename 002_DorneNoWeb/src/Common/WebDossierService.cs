@@ -1,0 +1,74 @@
+using DorneNo.Model;
+using DorneNo.Services;
+
+namespace DorneNo.Web.Common
+{
+    public class WebDossierService : IWebDossierService
+    {
+        private readonly IDossierService _dossierService;
+        private readonly AppState _appstate;
+
+        public WebDossierService(IDossierService dossierService, 
+                                    AppState appstate)
+        {
+            _dossierService = dossierService;
+            _appstate = appstate;
+        }
+
+        /// <summary>
+        /// Sets the contact visibility flags on the shared AppState as a side effect before
+        /// returning the list.
+        /// </summary>
+        public async Task<List<DossierOnderdeel>> FetchDossierOnderdelen(string patientssin, string role)
+        {
+            var dossieronderdelen = await _dossierService.FetchDossierOnderdelen(patientssin, role);
+
+            //veld in _appstate statefull
+            SetContactGegevensPageZichtbaarheid(dossieronderdelen);
+            
+            return dossieronderdelen;
+        }
+
+        /// <summary>
+        /// Flags are only ever set to true here, never reset, so they stay true for later patients
+        /// or roles in the same AppState.
+        /// </summary>
+        private void SetContactGegevensPageZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
+        {
+            checkContactPersonenZichtbaarheid(dossieronderdelen);
+            checkContactGegevensLORVIREXZichtbaarheid(dossieronderdelen);
+            checkExterneHulpverlenersZichtbaarheid(dossieronderdelen);
+        }
+
+        private void checkContactPersonenZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
+        {
+            // Matching is case-insensitive via lowercasing; a null Id in the list would throw.
+            var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "contactpersonen");
+
+            if (result != null)
+            {
+                _appstate.ContactpersonenZichtbaar = true;
+            }
+        }
+
+        private void checkContactGegevensLORVIREXZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
+        {
+            var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "contactgegevens_lorvirex");
+
+            if (result != null)
+            {
+                _appstate.ContactGegevensLORVIREXZichtbaar = true;
+            }
+        }
+
+        private void checkExterneHulpverlenersZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
+        {
+            var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "externe_hulpverleners");
+
+            if (result != null)
+            {
+                _appstate.ExterneHulpVerlenersZichtbaar = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
+using DorneNo.Model;
+using DorneNo.Repositories;
+using DorneNo.Web.Shared.GraphAndTableComponent;
+using DorneNo.Web.wwwroot.Resources;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DorneNo.Web.Pages.InfuusTherapie
+{
+    public class ParameterPage : ComponentBase
+    {
+        [Parameter]
+        public List<ParameterTypeList> ParametersTypes { get; set; }
+        [Inject]
+        IStringLocalizer<AppResources> translator { get; set; }
+        List<ParameterGraphModel> Parameters { get; set; } = new List<ParameterGraphModel>();
+
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        {
+            __builder.OpenElement(0, "section");
+            __builder.AddAttribute(1, "class", "parameters");
+
+            __builder.OpenElement(2, "header");
+            __builder.AddAttribute(3, "class", "screen-reader-only");
+            __builder.AddContent(4, translator["ParametersTabLabel"].Value);
+            __builder.CloseElement();
+
+            if (Parameters.Any())
+            {
+                foreach (var parameter in Parameters)
+                {
+                    __builder.OpenComponent<Shared.graphandtablecomponent.SwitchGraphTable>(5);
+                    __builder.AddAttribute(6, "ParameterValue", parameter);
+                    __builder.CloseComponent();
+                }
+            }
+            else
+            {
+                __builder.OpenElement(7, "p");
+                __builder.AddAttribute(8, "class", "wgkcard");
+                __builder.AddContent(9, translator["GeenParametersLabel"].Value);
+                __builder.CloseElement();
+            }
+
+            __builder.CloseElement();
+        }
+
+        protected override void OnInitialized()
+        {
+            if (ParametersTypes != null && ParametersTypes.Any())
+            {
+                PlotCharts();
+            }
+        }
+        private void PlotCharts()
+        {
+            //get all available parametertypeIds
+            var ids = ParametersTypes.SelectMany(x => x.Parameters.Select(c => c.ParameterType.Id).Distinct()).Distinct();
+
+            foreach (var parameterTypeId in ids)
+            {
+                var g = new ParameterGraphModel();
+
+                if (parameterTypeId == "2") continue;
+
+                if (parameterTypeId == "1")
+                {
+                    var values = ParametersTypes.SelectMany(x => x.Parameters.Where(c => c.ParameterType.Id == "2"));
+                    g.OnderdrukValues = values.Select(x => new ParameterGraphWaardes()
+                    {
+                        Date = x.Tijdstip,
+                        Value = x.Waarde.ToString(),
+                        Remark = x.Opmerking
+                    }).ToList();
+                    g.Title = values.FirstOrDefault()?.ParameterType?.Omschrijving;
+                }
+                var parameterValues = ParametersTypes.SelectMany(x => x.Parameters.Where(c => c.ParameterType.Id == parameterTypeId));
+                
+                g.ParameterValues = parameterValues.Select(x => new ParameterGraphWaardes()
+                {
+                    Date = x.Tijdstip,
+                    Value = x.Waarde.ToString(),
+                    Remark = x.Opmerking
+                }).ToList();
+
+                var parameter = parameterValues.FirstOrDefault()?.ParameterType;
+                g.Title = string.IsNullOrEmpty(g.Title) ? parameter.Omschrijving : parameter.Omschrijving + "/" + g.Title;
+                g.Unit = parameter.Eenheid;
+
+                g.HasGraph = parameter?.Grafiek == null ? false : (bool)parameter.Grafiek;
+
+                Parameters.Add(g);
+            }
+        }
+    }
+
+}
