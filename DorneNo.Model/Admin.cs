@@ -44,6 +44,16 @@ namespace DorneNo.Model
         public List<AdminRoles> Roles { get; set; } = new List<AdminRoles>();
     }
 
+    public class AddAdministratorModel
+    {
+        public string Type { get; set; }
+        public string Id { get; set; }
+        public string Insz { get; set; }
+        public string Naam { get; set; }
+        public string Voornaam { get; set; }
+        public List<string> Roles { get; set; }
+    }
+
     public class ToegelatenOrganisatie
     {
         public string Id { get; set; }

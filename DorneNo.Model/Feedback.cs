@@ -26,4 +26,16 @@ namespace DorneNo.Model
         public string CreationDateLongString { get; set; }
         public string ParsedMessage { get; set; }
     }
+
+    public class MailMessageRequest
+    {
+        public string Type { get; set; }
+        public string Division { get; set; }
+        public string Email { get; set; }
+        public string Feedback { get; set; }
+        public string PatientId { get; set; }
+        public string Telefoon { get; set; }
+        public string OperatingSystem { get; set; }
+        public string UserRole { get; set; }
+    }
 }

@@ -5,6 +5,9 @@ namespace DorneNo.Services;
 
 internal static class ServiceHelper
 {
+    // Size of the first page of a list whose page asks for no size of its own.
+    private const int FirstPageSize = 10;
+
     /// <summary>
     /// Returns the Content, or throws ServiceException with the ErrorMessage when HasError is set.
     /// </summary>
@@ -18,17 +21,21 @@ internal static class ServiceHelper
         return result.Content;
     }
 
-    public static async Task<bool> Succeeded(this Task<Result> call)
+    /// <summary>
+    /// True when the call has no error.
+    /// </summary>
+    public static async Task<bool> Succeeded<TResult>(this Task<TResult> call) where TResult : Result
     {
         return !(await call).HasError;
     }
 
     /// <summary>
-    /// count is what the page passes (the number already shown, or the page size on a first
-    /// fetch); ids are the already fetched ids as "id1;id2;".
+    /// The count the page passes is the page size; ids are the already fetched ids as "id1;id2;".
     /// </summary>
     public static PaginatedRequest Page(int count, string ids)
     {
-        return new PaginatedRequest { Count = count, PreviouslyFetchedIds = ids };
+        return new PaginatedRequest { PageSize = count, PreviouslyFetchedIds = ids };
     }
+
+    public static PaginatedRequest FirstPage() => Page(FirstPageSize, null);
 }
