@@ -28,7 +28,7 @@ public class AllergieenJsonRepository : IAllergieenRepository
 
     public Task<Result<Allergie[]>> FetchRelevantAllergies(string patientSsin, string securityDomain, int limit)
     {
-        var response = JsonHelper.ReadAsString<Allergie[]>(JsonFilename);
+        var response = JsonHelper.ReadAsString<PagedResult<Allergie>>(JsonFilename).Payload.ToArray();
         return Task.FromResult(new Result<Allergie[]>  {  Content = response});
     }
 }
