@@ -12,7 +12,7 @@ namespace DorneNo.Model
     {
         public string Division { get; set; }
         public FullZorg[] VoorgeschrevenZorgen { get; set; } = Array.Empty<FullZorg>();
-        public FullObservatie[] Observaties { get; set; } = Array.Empty<FullObservatie>();
+        public DossierObservatie[] Observaties { get; set; } = Array.Empty<DossierObservatie>();
         public Allergie[] Allergieen { get; set; } = Array.Empty<Allergie>();
         public Aandoening[] OverdraagbareAandoeningen { get; set; } = Array.Empty<Aandoening>();
         public Verslag[] RelevanteVerslagen { get; set; } = Array.Empty<Verslag>();
@@ -88,6 +88,16 @@ namespace DorneNo.Model
         public DateTime CreationDate { get; set; }
         public bool VisibleForPatient { get; set; }
         public List<ObservatieDetail> ObservatieDetails { get; set; } = new List<ObservatieDetail>();
+    }
+
+    /// <summary>
+    /// An observation as the dashboard lists it: unlike FullObservatie, its Datum is a date.
+    /// </summary>
+    public class DossierObservatie
+    {
+        public DateTime Datum { get; set; }
+        public string Omschrijving { get; set; }
+        public DateTime CreationDate { get; set; }
     }
 
     public class ObservatieDetail

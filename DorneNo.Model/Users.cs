@@ -13,6 +13,7 @@ namespace DorneNo.Model
         public string Role { get; set; }
         public string[] PossibleRoles { get; set; } = Array.Empty<string>();
         public string AccessChannel { get; set; }
+        public string FullName { get; set; }
         public Dictionary<string, DriverPatient[]> Patients { get; set; }
     }
 
@@ -63,6 +64,7 @@ namespace DorneNo.Model
         public string Gsm { get; set; }
         public string Email { get; set; }
         public bool FeedbackEnabled { get; set; }
+        public bool UitZorg { get; set; }
         public Adres Adres { get; set; }
     }
 
