@@ -71,8 +71,7 @@ namespace DorneNo.Web.AdminPages
             builder.AddAttribute(18, CssScope);
             foreach (var accessRight in AccessRights)
             {
-                // FirstOrDefault gives null when the division is unknown, and reading FullName on
-                // it then throws.
+                // An unknown division shows its name.
                 var divisionFullName = GetDivisionFullName(accessRight.Division);
 
                 builder.OpenElement(19, "li");
@@ -103,7 +102,7 @@ namespace DorneNo.Web.AdminPages
 
         private string GetDivisionFullName(string divisionName)
         {
-            return AppState.Divisions?.FirstOrDefault(x => x.Name == divisionName).FullName;
+            return AppState.Divisions?.FirstOrDefault(x => x.Name == divisionName)?.FullName ?? divisionName;
         }
 
         /// <summary>
@@ -157,6 +156,9 @@ namespace DorneNo.Web.AdminPages
                 try
                 {
                     IsBusy = true;
+                    // An unknown division is refused before the tokens are switched.
+                    var division = AppState.Divisions.FirstOrDefault(x => x.Name == accessRight.Division)
+                        ?? throw new ServiceException(accessRight.Division);
                     var tokenResult = await UserService.SwitchDivision(accessRight.Division);
                     // The old values are read first because UpdateAsync takes the previous value
                     // next to the new one.
@@ -169,10 +171,6 @@ namespace DorneNo.Web.AdminPages
                     // format; for example, 3600 at 10:00Z is stored as 11:00Z.
                     await _tokenStore.UpdateAsync("expires_in", DateTime.UtcNow.AddSeconds(tokenResult.ExpiresIn).ToString("o"), oldExpiresAt);
 
-                    // The tokens are already switched before this lookup; if the division is not
-                    // in AppState, division is null and the next steps throw something other than
-                    // ServiceException.
-                    var division = AppState.Divisions.FirstOrDefault(x => x.Name == accessRight.Division);
                     AppState.SetCurrentDivision(division);
                     AppState.SetPageTitle(translator["IngelogdBijLabel"] + AppState.CurrentDivision.Name);
                     NavigationManager.NavigateTo(Routing.CreateAdminMenu(division.Name), false, false);

@@ -48,7 +48,7 @@ public class ContactGegevens : ComponentBase
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "tabpanel");
 
-        if (AppState.ContactpersonenZichtbaar)
+        if (AppState.ContactGegevensLORVIREXZichtbaar)
         {
             builder.OpenElement(2, "input");
             builder.AddAttribute(3, "type", "radio");
@@ -66,7 +66,7 @@ public class ContactGegevens : ComponentBase
             builder.CloseElement();
         }
 
-        if (AppState.ContactGegevensLORVIREXZichtbaar)
+        if (AppState.ContactpersonenZichtbaar)
         {
             builder.OpenElement(11, "input");
             builder.AddAttribute(12, "type", "radio");
@@ -174,9 +174,9 @@ public class ContactGegevens : ComponentBase
     /// </summary>
     private async void LoadFirstTab()
     {
-        if (AppState.ContactpersonenZichtbaar)
+        if (AppState.ContactGegevensLORVIREXZichtbaar)
             await ConstructContacts();
-        else if (AppState.ContactGegevensLORVIREXZichtbaar)
+        else if (AppState.ContactpersonenZichtbaar)
             await ConstructContactsLORVIREX();
         else if(AppState.ExterneHulpVerlenersZichtbaar)
             await ConstructExternalContacts();
@@ -253,13 +253,13 @@ public class ContactGegevens : ComponentBase
         // is shown.
         if (_externalContactsCache == null || _externalContactsCache.ExternalRescuersForMainDivision == null) return;
 
-        // The division's display name comes from the shared Divisions list, matched on Name.
-        // External providers for the main division are added even when that list is empty.
-        Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == _externalContactsCache.ExternalRescuersForMainDivision.Division).FullName, _externalContactsCache.ExternalRescuersForMainDivision.ExternalRescuers.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, Gsm = x.Gsm, VoledigeNaam = x.Naam, Functie = x.DienstverleningsType.Omschrijving }).ToList()));
+        // The division's display name comes from the shared Divisions list, matched on Name; a
+        // division missing from it gets no title.
+        Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == _externalContactsCache.ExternalRescuersForMainDivision.Division)?.FullName, _externalContactsCache.ExternalRescuersForMainDivision.ExternalRescuers.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, Gsm = x.Gsm, VoledigeNaam = x.Naam, Functie = x.DienstverleningsType.Omschrijving }).ToList()));
 
         foreach (var contact in _externalContactsCache.ExternalRescuersForOtherDivisions)
         {
-            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division).FullName, contact.ExternalRescuers.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, Gsm = x.Gsm, VoledigeNaam = x.Naam, Functie = x.DienstverleningsType.Omschrijving }).ToList()));
+            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division)?.FullName, contact.ExternalRescuers.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, Gsm = x.Gsm, VoledigeNaam = x.Naam, Functie = x.DienstverleningsType.Omschrijving }).ToList()));
         }
 
         StateHasChanged();
@@ -287,7 +287,7 @@ public class ContactGegevens : ComponentBase
             // is true when the contact has no Insz, or has an access right whose Source is
             // non-zero, because && binds before ||. IsTrustedPerson and IsTrustedPersonOrig both
             // start from whether an access right exists.
-            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == _patientContactsCache.ContactsForMainDivision.Division).FullName, _patientContactsCache.ContactsForMainDivision.Contacten.Select(x => new ContactForView
+            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == _patientContactsCache.ContactsForMainDivision.Division)?.FullName, _patientContactsCache.ContactsForMainDivision.Contacten.Select(x => new ContactForView
             {
                 Email = x.Email,
                 Telefoon = x.Telefoon,
@@ -309,7 +309,7 @@ public class ContactGegevens : ComponentBase
         {
             if (contact.Contacten.Any())
             {
-                Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division).FullName, contact.Contacten.Select(x => new ContactForView
+                Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division)?.FullName, contact.Contacten.Select(x => new ContactForView
                 {
                     Email = x.Email,
                     Telefoon = x.Telefoon,
@@ -357,7 +357,7 @@ public class ContactGegevens : ComponentBase
         {
             // Other divisions use the division's full name as title, not the department name.
             // Their opening hours still come from the first contact.
-            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division).FullName, contact.DepartementContacts.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, VoledigeNaam = x.Voornaam + " " + x.Naam, Functie = x.Functie }).ToList(), contact.DepartementContacts.FirstOrDefault()?.Departement.Openingsuren));
+            Contacts.Add(new ContactPerDivisionForView(Common.AppState.Divisions.FirstOrDefault(x => x.Name == contact.Division)?.FullName, contact.DepartementContacts.Select(x => new ContactForView { Email = x.Email, Telefoon = x.Telefoon, VoledigeNaam = x.Voornaam + " " + x.Naam, Functie = x.Functie }).ToList(), contact.DepartementContacts.FirstOrDefault()?.Departement.Openingsuren));
         }
 
         StateHasChanged();
@@ -371,6 +371,6 @@ public class ContactGegevens : ComponentBase
 
     private bool CheckContactGegevensLORVIREX()
     {
-        return !AppState.ContactpersonenZichtbaar;
+        return !AppState.ContactGegevensLORVIREXZichtbaar;
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.JSInterop;
 using DorneNo.Model;
 using DorneNo.Services;
 using DorneNo.Web.Common;
-using DorneNo.Web.Helper;
 using DorneNo.Web.Shared;
 using DorneNo.Web.wwwroot.Resources;
 using PSC.Blazor.Components.BrowserDetect;
@@ -484,7 +483,7 @@ namespace DorneNo.Web.Pages
         {
             AppState.TimesRendered++;
 
-            if (HasMobileApp)
+            if (HasMobileApp && Info != null)
             {
                 if (!AppState.MobileAppBoodschapGetoond && AppState.TimesRendered <= 2)
                 {

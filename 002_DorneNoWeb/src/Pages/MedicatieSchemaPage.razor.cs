@@ -517,7 +517,7 @@ public class MedicatieSchemaPage : ComponentBase
             // Only the exact message "FileNotFound" selects the not-found text. Every other
             // service error shows the generic one.
             var message = ex.Message == "FileNotFound" ? AppResources.BestandNietGevonden : AppResources.ErGingIetsMisError;
-            toastService.ShowError(message, translator["ErGingIetsMisOpenenDocumentLabel"]);
+            toastService.ShowError(translator["ErGingIetsMisOpenenDocumentLabel"] + ": " + message);
         }
     }
 }

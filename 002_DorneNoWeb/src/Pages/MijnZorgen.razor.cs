@@ -45,6 +45,8 @@ public class ZorgenPage : ComponentBase
 
     private List<FullZorg> _historyCareCache;
 
+    private bool _currentCareHasMore, _historyCareHasMore;
+
     /// <summary>
     /// This is a resource key, not display text. It chooses which empty-list message to show and
     /// changes with the active tab.
@@ -180,9 +182,9 @@ public class ZorgenPage : ComponentBase
             // separate copy, so Clear and AddRange on the list being shown leave the cache
             // untouched.
             if (_onlyCurrentZorgen)
-                _currentCareCache = new List<FullZorg>(careResult.Payload);
+                (_currentCareCache, _currentCareHasMore) = (new List<FullZorg>(careResult.Payload), careResult.HasMore);
             else
-                _historyCareCache = new List<FullZorg>(careResult.Payload);
+                (_historyCareCache, _historyCareHasMore) = (new List<FullZorg>(careResult.Payload), careResult.HasMore);
             Zorgen = new List<FullZorg>(careResult.Payload);
         }
         catch (ServiceException)
@@ -233,6 +235,7 @@ public class ZorgenPage : ComponentBase
         // Reached only when the cache has items. The cache is filled only after Zorgen is
         // assigned, so Zorgen is not null at this point.
         Zorgen.AddRange(_currentCareCache);
+        _hasMoreItems = _currentCareHasMore;
 
         return Task.CompletedTask;
     }
@@ -246,6 +249,7 @@ public class ZorgenPage : ComponentBase
         if(_historyCareCache == null || !_historyCareCache.Any())
             return LoadData();
         Zorgen.AddRange(_historyCareCache);
+        _hasMoreItems = _historyCareHasMore;
 
         return Task.CompletedTask;
     }

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using DorneNo.Model;
-using DorneNo.Model.Enum;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using Radzen;
@@ -274,7 +273,7 @@ namespace DorneNo.Web.Shared
             await onToegangsRechtenChanged.InvokeAsync();
             if (!apiResult)
             {
-                toastService.ShowError(translator["ErGingIetsMisError"], "");
+                toastService.ShowError(translator["ErGingIetsMisError"]);
             }
         }
     }

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
 using DorneNo.Model.Common;
-using DorneNo.Model.Enum;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.wwwroot.Resources;

@@ -20,7 +20,7 @@ namespace DorneNo.Web.Shared
     /// Menu built directly as a render tree. It re-renders when Routing or AppState raise their
     /// change events, which are subscribed in OnInitialized.
     /// </summary>
-    public class NavMenu : ComponentBase
+    public class NavMenu : ComponentBase, IDisposable
     {
         [Inject]
         private Blazored.Toast.Services.IToastService _toastService { get; set; }
@@ -281,13 +281,12 @@ namespace DorneNo.Web.Shared
         }
 
         /// <summary>
-        /// The role must not be null, because Dictionary.TryGetValue throws on a null key. Returns
-        /// null for an unknown role. The &lt;wbr/&gt; tags are removed because AddContent encodes
+        /// Returns null for a null or unknown role. The &lt;wbr/&gt; tags are removed because AddContent encodes
         /// text and would otherwise show them literally.
         /// </summary>
         private string? GetRoleName(string role)
         {
-            _existingRoles.TryGetValue(role, out var roleInfo);
+            _existingRoles.TryGetValue(role ?? "", out var roleInfo);
             return roleInfo?.Item1?.Replace("<wbr/>", "");
         }
 
@@ -313,7 +312,9 @@ namespace DorneNo.Web.Shared
 
         public void Dispose()
         {
+            _appState.ExtraMenuItemsRequested -= AppStateOnExtraMenuItemsRequested;
             _routing.OnChange -= StateHasChanged;
+            _appState.OnChange -= StateHasChanged;
         }
 
         private void ToggleNavMenu()

@@ -13,7 +13,7 @@ namespace DorneNo.Web.Shared
     /// Shows the page title and, when a patient is selected, the patient's name, birth date and
     /// labels. It re-renders on AppState changes until Dispose removes the handler.
     /// </summary>
-    public class PageHeader : ComponentBase
+    public class PageHeader : ComponentBase, IDisposable
     {
         [Inject]
         private IStringLocalizer<AppResources> translator { get; set; }

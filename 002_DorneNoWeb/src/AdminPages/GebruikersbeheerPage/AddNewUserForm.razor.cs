@@ -5,11 +5,9 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.DTO;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.wwwroot.Resources;
-using static DorneNo.Web.Pages.RegistrationPage.RegistratieFormPage;
 
 namespace DorneNo.Web.AdminPages.GebruikersbeheerPage;
 

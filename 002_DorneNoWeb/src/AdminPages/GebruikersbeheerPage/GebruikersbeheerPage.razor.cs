@@ -9,7 +9,6 @@ using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.Shared.LoadingIndicator;
-using DorneNo.Web.UserPages.LijsthoudersPage;
 using DorneNo.Web.wwwroot.Resources;
 using Sve.Blazor.InfiniteScroll.Components;
 namespace DorneNo.Web.AdminPages.GebruikersbeheerPage;
@@ -50,8 +49,8 @@ public class GebruikersbeheerPage : ComponentBase
         builder.AddContent(8, " ");
         builder.AddContent(9, (string)translator["LORVIREXLabel"]);
         builder.AddContent(10, " ");
-        // CurrentDivision must already be set when this renders; a null value throws here.
-        builder.AddContent(11, AppState.CurrentDivision.FullName);
+        // Empty until a division is chosen; the first render runs before the redirect to the login.
+        builder.AddContent(11, AppState.CurrentDivision?.FullName);
         builder.CloseElement();
         builder.CloseElement();
 

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using Microsoft.IdentityModel.JsonWebTokens;
 using Microsoft.JSInterop;
 using DorneNo.Model;
 using DorneNo.Model.Common;
@@ -336,6 +335,8 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
                     if (!string.IsNullOrEmpty(_organisatieform.Id))
                     {
                         formBuilder.OpenElement(166, "button");
+                        // type="button" keeps the cancel click from submitting the EditForm.
+                        formBuilder.AddAttribute(166, "type", "button");
                         formBuilder.AddAttribute(167, "class", "btn btn-outline-warning");
                         formBuilder.AddAttribute(168, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearEdit));
                         formBuilder.AddAttribute(169, CssScope);

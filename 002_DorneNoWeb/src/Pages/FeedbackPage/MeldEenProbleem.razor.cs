@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
+using DorneNo.Model.Requests;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.wwwroot.Resources;
@@ -62,7 +63,7 @@ namespace DorneNo.Web.Pages.FeedbackPage
                 // The continuation after the await runs outside the event's own render, so a
                 // re-render is requested here to show the cleared fields.
                 StateHasChanged();
-                ToastService.ShowSuccess(translator["FeedbackVerstuurdTekst"], translator["FeedbackVerstuurdLabel"]);
+                ToastService.ShowSuccess(translator["FeedbackVerstuurdLabel"] + ": " + translator["FeedbackVerstuurdTekst"]);
 
             }
             else

@@ -133,7 +133,7 @@ namespace DorneNo.Web.Pages.InfuusTherapie
             if (_dossiers == null || _dossiers.Count == 0)
             {
                 //initial load or reload (see dossier menu event in the wrapper)
-                LoadData();
+                await LoadData();
             } else if (!string.IsNullOrEmpty(DossierId) && DossierId != _activeDossierId)
             {
                 //user clicked on a different dossier
@@ -148,19 +148,15 @@ namespace DorneNo.Web.Pages.InfuusTherapie
                 IsBusy = true;
                 string? firstDossierId = null;
                 // The ContinueWith callbacks read task.Result, so a failed fetch surfaces as an
-                // AggregateException when the tasks are awaited, not as the ServiceException the
-                // catch below expects.
+                // AggregateException when the tasks are awaited; the catch below unwraps it.
                 var taskDossiers = ZorgService.FetchWondzorgDossiers(AppState.CurrentPatient!.Insz, _dossierType).ContinueWith((task) =>
                 {
                     _dossiers = task.Result;
 
                     if (_dossiers != null)
                     {
-                        // Only the null check guards this; an empty dossier list from the service
-                        // would make First() throw inside the continuation, and that fault reaches
-                        // the await below wrapped in an AggregateException rather than a
-                        // ServiceException.
-                        firstDossierId = _dossiers.First().Id;
+                        // Null when the patient has no dossier of this type.
+                        firstDossierId = _dossiers.FirstOrDefault()?.Id;
 
                         if (_dossiers.Count > 1)
                         {
@@ -193,15 +189,20 @@ namespace DorneNo.Web.Pages.InfuusTherapie
 
                 await Task.WhenAll(taskDossiers, taskVoedingsInfo, taskHydratatieToestanden, taskRelevantAllergies);
 
-                // Navigating to the first dossier changes the route parameter, which runs
-                // OnParametersSetAsync again; with _dossiers now filled it goes to
-                // SwitchZorgDossier, and that call loads the current tab.
-                NavigationManager.NavigateTo($"zorgdossier/{_dossierType}/{firstDossierId}", false, replace: false);
+                // With no id (or "main"), navigating to the first dossier changes the route
+                // parameter, which runs OnParametersSetAsync again; with _dossiers now filled it
+                // goes to SwitchZorgDossier, and that call loads the current tab. A given id is
+                // opened as it is.
+                if (firstDossierId != null && (string.IsNullOrEmpty(DossierId) || DossierId == "main"))
+                    NavigationManager.NavigateTo($"zorgdossier/{_dossierType}/{firstDossierId}", false, replace: false);
+                else if (firstDossierId != null)
+                    await SwitchZorgDossier(DossierId);
                 IsBusy = false;
             }
-            catch (ServiceException)
+            catch (AggregateException e) when (e.InnerException is ServiceException)
             {
-                ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"], "");
+                IsBusy = false;
+                ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"]);
             }
         }
 
@@ -238,11 +239,11 @@ namespace DorneNo.Web.Pages.InfuusTherapie
             }
             catch (ServiceException)
             {
-                ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"], "");
+                ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"]);
             }
             catch (Exception ex)
             {
-                ToastService.ShowError(Translator["ErGingIetsMisError"], "");
+                ToastService.ShowError(Translator["ErGingIetsMisError"]);
             }
             finally
             {

@@ -45,7 +45,7 @@ public partial class KatzAndWeckxPage : ComponentBase
         try
         {
             IsBusy = true;
-            // The first page asks for 10 items. Later pages start at Profielen.Count.
+            // Every page asks for 10 items; later pages leave out the ids already shown.
             var response = await ProfielService.LoadKatzAndWeckx(AppState.CurrentPatient.Insz, 10);
             _hasMoreItems = response.HasMore;
             Profielen = new List<FullProfiel>(response.Payload);
@@ -72,9 +72,9 @@ public partial class KatzAndWeckxPage : ComponentBase
         try
         {
             // Builds the ids already shown as one string with a trailing separator, e.g. ids 4 and
-            // 9 give "4;9;". It is sent with the current count as the offset for the next page.
+            // 9 give "4;9;". It is sent with the page size, so the next page leaves them out.
             var loadedIds = Profielen.Select(c => c.Id).Aggregate(string.Empty, (current, id) => current + $"{id};");
-            var response = await ProfielService.LoadKatzAndWeckx(AppState.CurrentPatient.Insz, Profielen.Count, loadedIds);
+            var response = await ProfielService.LoadKatzAndWeckx(AppState.CurrentPatient.Insz, 10, loadedIds);
 
             _hasMoreItems = response.HasMore;
 

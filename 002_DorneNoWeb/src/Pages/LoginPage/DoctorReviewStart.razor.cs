@@ -435,6 +435,9 @@ public class DoctorLogin : ComponentBase
 
                     builder.AddMarkupContent(16, "\n");
 
+                    // Break-the-glass is offered only for a patient; a failed user fetch has none.
+                    if (patient != null)
+                    {
                     builder.OpenComponent<RadzenButton>(17);
                     builder.AddAttribute(18, "Text", _translator["BreakTheGlassLabel"].Value);
                     // The break-the-glass button closes the dialog with false, and that value is
@@ -444,6 +447,7 @@ public class DoctorLogin : ComponentBase
                     builder.AddAttribute(20, "ButtonStyle", ButtonStyle.Secondary);
                     builder.AddAttribute(21, "Style", "margin-bottom: 10px; width: 200px");
                     builder.CloseComponent();
+                    }
 
                     builder.CloseElement();
                     builder.CloseElement();
@@ -451,8 +455,6 @@ public class DoctorLogin : ComponentBase
                 }
             );
 
-            // When HandleError is reached from LoadData, no patient is passed, so patient is null
-            // here.
             if (breakTheGlass is bool and false)
             {
                 await BreakTheGlass(patient);
@@ -552,9 +554,8 @@ public class DoctorLogin : ComponentBase
             }
         );
 
-        if (submit is bool and true)
+        if (submit is bool and true && patient != null)
         {
-            // With a null patient, a null Insz is sent.
             var result = await _breakTheGlassService.RequestBreakTheGlass(patient?.Insz, BreakTheGlassRequest.Reason);
             if (!result.HasError)
             {

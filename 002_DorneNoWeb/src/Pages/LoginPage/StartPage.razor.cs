@@ -358,7 +358,6 @@ public class StartPage : ComponentBase
             if (new[] { "TRUSTEDPERSON", "CARE_TEAM", "DOCTOR" }.Contains(authenticationResult.Role) &&
               authenticationResult.Patients.ContainsKey(authenticationResult.Role))
             {
-              //Hier zit een object in de dicionary wat typisering of deserailisatie verdient
               var trustedPersonPatientsJson = authenticationResult.Patients[authenticationResult.Role] as DriverPatient[];
               if (trustedPersonPatientsJson != null 
                 && trustedPersonPatientsJson.Any())
@@ -442,6 +441,8 @@ public class StartPage : ComponentBase
             }
 
         }
+        // Every sign-in passes here once it holds a token; the pages look up division names in AppState.Divisions.
+        AppState.Divisions ??= await _mijnLorvirexApi.GetDivisions();
     }
 
 }

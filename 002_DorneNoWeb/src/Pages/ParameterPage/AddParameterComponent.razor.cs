@@ -124,6 +124,12 @@ namespace DorneNo.Web.Pages.ParameterPage
         /// </summary>
         [Parameter]
         public List<ParameterWhitelist>? Whitelist { get; set; }
+
+        /// <summary>
+        /// Raised after a parameter has been saved, so the page reloads its values.
+        /// </summary>
+        [Parameter]
+        public EventCallback ParameterAdded { get; set; }
         #region DI properties
         /// <summary>
         /// The __.NET__ `IToastService` injected dependency added as a _private_ property, which is an instance of type `ToastService`.
@@ -172,9 +178,9 @@ namespace DorneNo.Web.Pages.ParameterPage
 
         /// <summary>
         /// Sends the data to the __.NET API__. For the blood pressure parameter both the bovendruk and the onderdruk are sent.
-        /// When it succeeds the form is reset, otherwise an error is shown.
+        /// When it succeeds the form is reset and the page reloads, otherwise an error is shown.
         /// </summary>
-        private async void SubmitForm()
+        private async Task SubmitForm()
         {
             // Holds one entry for an ordinary parameter, or two entries (bovendruk, then
             // onderdruk) for blood pressure.
@@ -222,18 +228,17 @@ namespace DorneNo.Web.Pages.ParameterPage
                 teDossierToegevoegdLijst.Add(teDossierToegevoegd);
             }
 
-            // SubmitForm is async void, so an exception thrown by the service call or by the JS
-            // call is not returned to the EditForm.
             if ( await ParameterService.CreateParameter(AppState.CurrentPatient.Insz!, teDossierToegevoegdLijst))
             {
                 // Replacing the model resets the form to an empty selection and the current time.
                 FormValues = new AddParameterForm(DateTime.Now);
                 await JS.InvokeVoidAsync("anchorLink.scrollIntoView", "main");
-                toastService.ShowSuccess(translator["ParameterOpmerkingLabel"], translator["ExterneParameterGemaaktLabel"]);
+                toastService.ShowSuccess(translator["ExterneParameterGemaaktLabel"] + ": " + translator["ParameterOpmerkingLabel"]);
+                await ParameterAdded.InvokeAsync();
             }
             else
             {
-                toastService.ShowError(translator["ErGingIetsMisError"], "");
+                toastService.ShowError(translator["ErGingIetsMisError"]);
             }
 
 

@@ -32,7 +32,7 @@ namespace DorneNo.Web.Pages.ParameterPage
 
         private ParameterFilter Filter { get; set; } = new()
         {
-            Period = PeriodFilter.LAST_MONTH,
+            Period = PeriodFilter.LastMonth,
         };
         [Inject] private IToastService toastService { get; set; } = null!;
         [Inject] private IStringLocalizer<AppResources> translator { get; set; } = null!;
@@ -182,6 +182,7 @@ namespace DorneNo.Web.Pages.ParameterPage
                 {
                     content.OpenComponent<AddParameterComponent>(65);
                     content.AddAttribute(66, "Whitelist", Whitelist);
+                    content.AddAttribute(67, "ParameterAdded", EventCallback.Factory.Create(this, FilterChangedReload));
                     content.CloseComponent();
                 }));
                 builder.CloseComponent();
@@ -291,7 +292,7 @@ namespace DorneNo.Web.Pages.ParameterPage
         }
 
         /// <summary>
-        /// Start date as yyyyMMdd in local time, or null for ALL, e.g. LAST_MONTH on 15 March gives
+        /// Start date as yyyyMMdd in local time, or null for All, e.g. LastMonth on 15 March gives
         /// the 15 February date; AddMonths clamps, so 31 March gives 28 or 29 February. A period
         /// not listed here yields an empty string, not null.
         /// </summary>
@@ -301,20 +302,20 @@ namespace DorneNo.Web.Pages.ParameterPage
             DateTime currentDate;
             switch (Filter.Period)
             {
-                case PeriodFilter.ALL:
+                case PeriodFilter.All:
                     fromDate = null;
                     break;
-                case PeriodFilter.LAST_WEEK:
+                case PeriodFilter.LastWeek:
                     currentDate = DateTime.Now;
                     currentDate = currentDate.AddDays(-7);
                     fromDate = currentDate.ToString("yyyyMMdd");
                     break;
-                case PeriodFilter.LAST_MONTH:
+                case PeriodFilter.LastMonth:
                     currentDate = DateTime.Now;
                     currentDate = currentDate.AddMonths(-1);
                     fromDate = currentDate.ToString("yyyyMMdd");
                     break;
-                case PeriodFilter.LAST_HALF_YEAR:
+                case PeriodFilter.Lastsixmonth:
                     currentDate = DateTime.Now;
                     currentDate = currentDate.AddMonths(-6);
                     fromDate = currentDate.ToString("yyyyMMdd");
@@ -402,7 +403,7 @@ namespace DorneNo.Web.Pages.ParameterPage
 
         /// <summary>
         /// Clears before reloading because PlotCharts only appends. The continuation runs outside
-        /// the component's dispatcher, so StateHasChanged is called off the render context here.
+        /// the component's dispatcher, so the render is queued through InvokeAsync.
         /// </summary>
         private void FilterChangedReload()
         {
@@ -410,7 +411,7 @@ namespace DorneNo.Web.Pages.ParameterPage
             LoadData().ContinueWith(res =>
             {
                 IsBusy = false;
-                StateHasChanged();
+                InvokeAsync(StateHasChanged);
             });
         }
 

@@ -14,7 +14,7 @@ namespace DorneNo.Web.Pages.WondZorgPage;
 [Route("/ZORGDOSSIER/WONDZORG/{DossierId?}")]
 public partial class WondZorgPage : ComponentBase
 {
-    private readonly TypeZorgDossier _dossierType;
+    private readonly TypeZorgDossier _dossierType = TypeZorgDossier.Wondzorg;
     private List<SmallDossier> _dossiers = new();
     private TabName _currentTab;
     private string _activeDossierId;
@@ -59,9 +59,9 @@ public partial class WondZorgPage : ComponentBase
     {
         if (_dossiers.Count > 0)
         {
-            // "main" is the submenu's route for the dossier list. It redirects to the first
-            // dossier and pushes a new history entry.
-            if (DossierId == "main")
+            // "main" is the submenu's route for the dossier list. It, like no id at all, redirects
+            // to the first dossier and pushes a new history entry.
+            if (string.IsNullOrEmpty(DossierId) || DossierId == "main")
             {
                 string newDossierId = _dossiers.First().Id;
                 // Set before navigating so that the next parameter pass matches the route.
@@ -85,7 +85,6 @@ public partial class WondZorgPage : ComponentBase
         try
         {
             IsBusy = true;
-            string firstDossierId = null;
             
             // The fields are assigned inside continuations. WhenAll below waits for those
             // continuations, not just the fetches, so all four lists are set before IsBusy is
@@ -96,8 +95,6 @@ public partial class WondZorgPage : ComponentBase
 
                 if (_dossiers != null)
                 {
-                    firstDossierId = _dossiers.First().Id;
-                    
                     // The submenu is only built when there are at least two dossiers to choose
                     // between.
                     if (_dossiers.Count > 1)
@@ -131,11 +128,12 @@ public partial class WondZorgPage : ComponentBase
             });
 
             await Task.WhenAll(loadDossiers, loadVoedingsInfo, loadHydratatieToestanden, loadRelevantAllergies);
-            // Only cleared on success. A ServiceException leaves IsBusy true.
             IsBusy = false;
         }
-        catch (ServiceException)
+        // The continuations read task.Result, so a failed fetch arrives wrapped.
+        catch (AggregateException e) when (e.InnerException is ServiceException)
         {
+            IsBusy = false;
             ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"]);
         }
     }
@@ -167,6 +165,7 @@ public partial class WondZorgPage : ComponentBase
             if (dossier != null)
             {
                 AppState.SetPageTitle(dossier.Titel);
+                _activeDossierId = dossierId;
             }
             else
             {

@@ -59,13 +59,13 @@ public partial class ReageerKnop : ComponentBase
         if (succes)
         {
             await JsRuntime.InvokeVoidAsync("anchorLink.scrollIntoView", "main");
-            toastService.ShowSuccess(translator["FeedbackVerstuurdTekst"],
-                translator["FeedbackVerstuurdLabel"]);
+            toastService.ShowSuccess(translator["FeedbackVerstuurdLabel"] + ": " +
+                translator["FeedbackVerstuurdTekst"]);
         }
         else
         {
             await JsRuntime.InvokeVoidAsync("anchorLink.scrollIntoView", "main");
-            toastService.ShowError(translator["ErGingIetsMisVerzendenFeedbackError"], "");
+            toastService.ShowError(translator["ErGingIetsMisVerzendenFeedbackError"]);
         }
     }
 
@@ -77,7 +77,7 @@ public partial class ReageerKnop : ComponentBase
         {
             // OpenReadStream throws when the file exceeds the MaxFileSizeBuffer limit. Both config
             // values must parse as numbers or this handler throws.
-            await imgFile.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"])).ReadAsync(buffers);
+            await imgFile.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"])).ReadExactlyAsync(buffers);
         }
         catch (IOException)
         {

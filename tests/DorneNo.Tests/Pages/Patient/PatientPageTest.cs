@@ -1,0 +1,73 @@
+using System.Text.Json;
+using Bunit;
+using Blazored.Toast;
+using DorneNo.Model.Api;
+using DorneNo.Tests.Pages.SignIn;
+using DorneNo.Tests.Support;
+using DorneNo.Web.Common;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Http;
+using Radzen.Blazor;
+
+namespace DorneNo.Tests.Pages.Patient;
+
+/// <summary>
+/// The patient pages opened by the stand-in's patient Jan Peeters, or by its doctor for Jan or Maria Claes, as the
+/// patient list opens them; rendered with the dialogs and toasts of MainLayout.
+/// </summary>
+public abstract class PatientPageTest : SignInPageTest
+{
+    protected const string Jan = "71010100157";
+    protected const string Maria = "48031500236";
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    protected PatientPageTest(StandInFixture standIn) : base(standIn)
+    {
+    }
+
+    protected async Task<IDorneNoApi> OpenAsync(string userId, string ssin)
+    {
+        var api = await SignInAsync(userId);
+        AppState.SetCurrentPatient(await api.GetAlgemeneInfo(ssin));
+        await Context.Services.GetRequiredService<IWebDossierService>().FetchDossierOnderdelen(ssin, AppState.CurrentUser.Role);
+        return api;
+    }
+
+    /// <summary>Answers the app's API calls with the fake instead of the stand-in, for a patient of the given Insz.</summary>
+    protected FakeApiHandler Fake(Func<HttpRequestMessage, HttpResponseMessage> answer)
+    {
+        var fake = new FakeApiHandler(answer);
+        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = fake));
+        AppState.SetCurrentUser(new() { Role = "PATIENT" });
+        AppState.SetCurrentPatient(new() { Insz = Jan });
+        return fake;
+    }
+
+    protected IRenderedComponent<IComponent> Render<TPage>() where TPage : IComponent => Context.Render(builder =>
+    {
+        builder.OpenComponent<RadzenDialog>(0);
+        builder.CloseComponent();
+        builder.OpenComponent<BlazoredToasts>(1);
+        builder.CloseComponent();
+        builder.OpenComponent<TPage>(2);
+        builder.CloseComponent();
+    });
+
+    /// <summary>
+    /// One page of the list of items "1".."total" as the backend pages it: the items not fetched before, at most
+    /// PageSize of them. Each item fills the fields of every list type.
+    /// </summary>
+    protected static HttpResponseMessage Page(HttpRequestMessage request, int total)
+    {
+        var query = QueryHelpers.ParseQuery(request.RequestUri.Query);
+        var fetched = query.GetValueOrDefault("PreviouslyFetchedIds").ToString().Split(';', StringSplitOptions.RemoveEmptyEntries);
+        var rest = Enumerable.Range(1, total).Select(i => i.ToString()).Except(fetched).ToList();
+        var size = int.Parse(query["PageSize"]);
+        var items = rest.Take(size).Select(id => new { Id = id, Titel = "Item " + id, ZorgType = "Zorg " + id, ProfielCategorie = "Profiel " + id });
+        return FakeApiHandler.Json(JsonSerializer.Serialize(new { HasMore = rest.Count > size, Payload = items }));
+    }
+
+    protected static string PageSize(Uri uri) => QueryHelpers.ParseQuery(uri.Query)["PageSize"];
+}

@@ -1,0 +1,86 @@
+using Bunit;
+using DorneNo.Model;
+using DorneNo.Tests.Support;
+using DorneNo.Web.Common;
+using DorneNo.Web.Pages.InfuusTherapie;
+using DorneNo.Web.Pages.WondZorgPage;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Http;
+using Xunit;
+
+namespace DorneNo.Tests.Pages.Patient2;
+
+public class ZorgdossierPagesTests : Patient2PageTest
+{
+    public ZorgdossierPagesTests(StandInFixture standIn) : base(standIn)
+    {
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("main")]
+    public async Task WoundCareWithoutAnIdOpensTheFirstDossierAndAddsOneSubmenuItemPerDossier(string dossierId)
+    {
+        await OpenJanAsync("patient");
+        AddMenuItemsEventArgs submenu = null;
+        AppState.ExtraMenuItemsRequested += (_, e) => submenu = e;
+
+        var page = Context.Render<WondZorgPage>(p => p.Add(x => x.DossierId, dossierId));
+
+        page.WaitForAssertion(() => Assert.EndsWith("/zorgdossier/Wondzorg/WZ-1", Navigation.Uri), Wait);
+        Assert.Equal("zorgdossier/Wondzorg/main", submenu.ParentId);
+        Assert.Equal(new[] { "zorgdossier/Wondzorg/WZ-1", "zorgdossier/Wondzorg/WZ-2" }, submenu.MenuItems.Select(i => i.Id));
+        page.Render(p => p.Add(x => x.DossierId, "WZ-1"));
+        page.WaitForAssertion(() => Assert.Contains("Reinigen met fysiologisch water", page.Markup), Wait);
+        Assert.Equal("Wonde rechterhiel", AppState.CurrentPageTitle);
+    }
+
+    [Fact]
+    public async Task WoundCareTabsShowTheDossiersData()
+    {
+        await OpenJanAsync("patient");
+        var page = Context.Render<WondZorgPage>(p => p.Add(x => x.DossierId, "WZ-1"));
+        page.WaitForAssertion(() => Assert.Contains("Alginaat aanbrengen", page.Markup), Wait);
+
+        await page.Find("label[for=radio-time]").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Contains("Granulatie", page.Find("section.time").TextContent), Wait);
+        await page.Find("label[for=radio-fotos]").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("section.fotos img").Count), Wait);
+        await page.Find("label[for=radio-parameters]").ClickAsync(new());
+        await UntilGraph("Wondlengte", g => g["Wondlengte"].SequenceEqual(new[] { 3.5, 2.8 }));
+        await page.Find("label[for=radio-documenten]").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Contains("Wondverslag", page.Find("section.documenten").TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task InfusionOpensTheDossierOfTheLinkWithItsTabs()
+    {
+        await OpenJanAsync("doctor");
+        var page = Context.Render<InfuusTherapiePage>(p => p.Add(x => x.DossierId, "IT-1"));
+
+        page.WaitForAssertion(() => Assert.Contains("Spoelen met 10 ml NaCl", page.Markup), Wait);
+        Assert.Empty(Navigation.History);
+        await page.Find("label[for=radio-parameters]").ClickAsync(new());
+        await UntilGraph("Bovendruk", g => g["Bovendruk"].SequenceEqual(new double[] { 128 }) && g["Onderdruk"].SequenceEqual(new double[] { 79 }));
+        await page.Find("label[for=radio-fotos]").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Contains("Geen gegevens", page.Find("section.fotos").TextContent), Wait);
+    }
+
+    [Theory]
+    [InlineData("[]")]
+    [InlineData("{}", 500)]
+    public void WithNoDossiersOrAFailingBackendTheDossierPagesStopLoading(string answer, int status = 200)
+    {
+        var backend = new FakeApiHandler(_ => FakeApiHandler.Json(answer, (System.Net.HttpStatusCode)status));
+        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = backend));
+        AppState.SetCurrentUser(new UserConsumer { Role = "PATIENT" });
+        AppState.SetCurrentPatient(new FullPatient { Insz = Jan });
+
+        var wondzorg = Context.Render<WondZorgPage>();
+        var infuus = Context.Render<InfuusTherapiePage>();
+
+        wondzorg.WaitForAssertion(() => Assert.Empty(wondzorg.FindAll(".loadingspinner")), Wait);
+        infuus.WaitForAssertion(() => Assert.Empty(infuus.FindAll(".loadingspinner")), Wait);
+        Assert.Empty(Navigation.History);
+    }
+}

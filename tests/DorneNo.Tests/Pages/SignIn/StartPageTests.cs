@@ -1,0 +1,47 @@
+using DorneNo.Tests.Support;
+using DorneNo.Web.Pages.LoginPage;
+using Xunit;
+
+namespace DorneNo.Tests.Pages.SignIn;
+
+public class StartPageTests : SignInPageTest
+{
+    public StartPageTests(StandInFixture standIn) : base(standIn)
+    {
+    }
+
+    // One role exchanges at once (to it); several roles wait for the choice; an administrator keeps no role.
+    [Theory]
+    [InlineData("patient", "", "http://localhost/", "PATIENT")]
+    [InlineData("doctor", "", "http://localhost/selectpatient", "DOCTOR")]
+    [InlineData("multirole", "", "http://localhost/selectrole", null)]
+    [InlineData("admin", "?role=admin", "http://localhost/beheer/divisie", null)]
+    public async Task TheLoginButtonSignsInThroughTheServerDetourAndGoesOnPerUser(string userId, string query, string expected, string exchangedRole)
+    {
+        Assert.Equal(expected, await SignInThroughStartPageAsync(userId, query));
+
+        var user = await StandIn.Api(await Tokens.GetAsync("access_token")).GetAuthentication();
+        Assert.Equal(exchangedRole, user.Role);
+        Assert.Equal(userId == "admin", AppState.CurrentAdminUser != null);
+    }
+
+    [Fact]
+    public async Task AUserTheBackendDoesNotKnowGoesToGeenGegevens()
+    {
+        Assert.Equal("http://localhost/geengegevens", await SignInThroughStartPageAsync("unknown"));
+        Assert.Null(AppState.CurrentUser);
+    }
+
+    [Fact]
+    public async Task ATempTokenOfADoctorOpensTheFirstOfTheDoctorsPatients()
+    {
+        var token = await StandIn.SignInAsync("doctor");
+        Navigation.NavigateTo($"/login?temptoken={token}&role=DOCTOR");
+
+        Context.Render<StartPage>();
+
+        await Until(() => Navigation.Uri.EndsWith("/?fromtemptoken=true"));
+        Assert.Equal("71010100157", AppState.CurrentUser.Ssin);
+        Assert.Equal("DOCTOR", AppState.CurrentUser.Role);
+    }
+}
