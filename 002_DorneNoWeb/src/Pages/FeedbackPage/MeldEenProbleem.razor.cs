@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Requests;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.wwwroot.Resources;

@@ -79,8 +79,8 @@ public class GebruikersbeheerTests : AdminPageTest
         page.WaitForAssertion(() => Assert.Contains(AppResources.InszAlInGebuikErrorLabel, page.Markup), Wait);
         await FillAsync(page, "80030300022", "Claes", true);
 
-        page.WaitForAssertion(() => Assert.Contains(AppResources.GebruikerToegevoegdMessage, page.Markup), Wait);
-        Assert.Contains(page.FindAll("li.table"), li => li.TextContent.Contains("Claes") && li.TextContent.Contains("admin"));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("li.table"), li => li.TextContent.Contains("Claes") && li.TextContent.Contains("admin")), Wait);
+        Assert.Contains(AppResources.GebruikerToegevoegdMessage, page.Markup);
         var stored = (await api.GetAdministrators(new PaginatedRequest())).Payload.Single(a => a.Naam == "Claes");
         Assert.Equal(new[] { AdminRoles.Admin }, stored.Roles);
         Assert.StartsWith("LIM_", stored.Id);

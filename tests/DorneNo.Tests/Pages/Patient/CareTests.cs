@@ -80,12 +80,13 @@ public class CareTests : PatientPageTest
     {
         await OpenAsync("patient", Jan);
         var page = Render<KatzAndWeckxPage>();
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindComponents<KatzAndWeckxPagePatientComponent>().Count), Wait);
-        Assert.Contains("Katz B", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("Katz B", page.Markup), Wait);
+        Assert.Equal(2, page.FindComponents<KatzAndWeckxPagePatientComponent>().Count);
 
         await OpenAsync("doctor", Jan);
         page = Render<KatzAndWeckxPage>();
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindComponents<KatzAndWeckxPageAdminComponent>().Count), Wait);
+        page.WaitForAssertion(() => Assert.Contains("Katz A", page.Markup), Wait);
+        Assert.Equal(2, page.FindComponents<KatzAndWeckxPageAdminComponent>().Count);
     }
 
     [Fact]
