@@ -32,7 +32,8 @@ namespace DorneNo.Model
     }
 
     /// <summary>
-    /// A contact's access to the patient's data; Source 0 means the contact has none.
+    /// A contact's access to the patient's data. Source 0: given on this site, so the patient can take it back here;
+    /// any other Source: given elsewhere, so its checkbox is disabled.
     /// </summary>
     public class Toegangsrecht
     {

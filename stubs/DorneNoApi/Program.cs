@@ -298,7 +298,8 @@ public static class Program
         {
             var contacts = p.AllContacts().Where(x => x.Insz != null && x.Insz == t.Insz).ToList();
             var id = store.NewId("TR");
-            contacts.ForEach(x => x.Toegangsrecht = new Toegangsrecht { Id = id, Source = 1 });
+            // A right given here has Source 0, so the patient can take it back here; a right from elsewhere stays.
+            contacts.Where(x => x.Toegangsrecht == null).ToList().ForEach(x => x.Toegangsrecht = new Toegangsrecht { Id = id, Source = 0 });
             return contacts.Count == 0 ? Error(404, "Contactpersoon niet gekend") : new ToegangsRechten { Id = id, PatientId = t.PatientId, Insz = t.Insz };
         }));
 

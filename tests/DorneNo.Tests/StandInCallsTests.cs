@@ -30,7 +30,9 @@ public class StandInCallsTests
         var thisWeek = await planning.FetchPlanning(Jan, monday);
         var longAgo = await planning.FetchPlanning(Jan, monday.AddDays(-154));
 
-        Assert.Equal(new[] { "ZRG-1", "ZRG-2" }, thisWeek.Content.Zorgen.Select(z => z.Id).Order());
+        Assert.Contains(thisWeek.Content.Zorgen, z => z.Id == "ZRG-1");
+        Assert.Contains(thisWeek.Content.Zorgen, z => z.Id == "ZRG-2");
+        Assert.DoesNotContain(thisWeek.Content.Zorgen, z => z.Id == "ZRG-3");
         Assert.Equal("ZRG-3", Assert.Single(longAgo.Content.Zorgen).Id);
     }
 

@@ -121,6 +121,14 @@ public class DossierInfoTests : PatientPageTest
         await page.FindAll("button").First(b => b.TextContent.Contains(AppResources.JaLabel)).ClickAsync(new());
 
         await Until(async () => (await api.GetContactpersonen(Jan)).ContactsForMainDivision.Contacten.Single(c => c.FullName == "Marc Peeters").Toegangsrecht != null);
+        // The page reloads onto its first tab; there the right just given can be taken back.
+        page.WaitForAssertion(() => Assert.Contains("Smets", page.Markup), Wait);
+        await page.Find("label[for=radio-private]").ClickAsync(new());
+        page.WaitForAssertion(() =>
+        {
+            var box = page.FindAll(".contactgegevens_card li.content").First(c => c.TextContent.Contains("Marc Peeters")).QuerySelector("input[type=checkbox]");
+            Assert.True(box.HasAttribute("checked") && !box.HasAttribute("disabled"));
+        }, Wait);
     }
 
     [Fact]

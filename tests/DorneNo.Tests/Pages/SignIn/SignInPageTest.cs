@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Http;
 using PSC.Blazor.Components.BrowserDetect;
 using Xunit;
 
@@ -53,6 +54,7 @@ public abstract class SignInPageTest : IDisposable
         Context.Services.AddSingleton<IConfiguration>(configuration);
         Program.ConfigureServices(Context.Services, configuration);
         Context.Services.AddSingleton<ITokenStore>(Tokens);
+        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.AdditionalHandlers.Add(new AnswerAfterTheEventHandler())));
         Context.JSInterop.Mode = JSRuntimeMode.Loose;
         // BrowserDetect reads the user agent through its module into a private record.
         var agent = typeof(BrowserDetect).GetNestedType("Agent", BindingFlags.NonPublic);
@@ -109,6 +111,22 @@ public abstract class SignInPageTest : IDisposable
             await Task.Delay(50);
         }
         Assert.True(await condition());
+    }
+
+    /// <summary>
+    /// Hands each answer back through the renderer's queue, as in the browser, where an answer never arrives within the
+    /// event that asked for it. On a loaded machine the in-process stand-in can answer before the page awaits its call;
+    /// the page then skips the render it shows while loading, and a tab part that draws only when created (as the
+    /// care dossiers' parameter graphs do) is kept instead of created anew.
+    /// </summary>
+    private sealed class AnswerAfterTheEventHandler : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var response = await base.SendAsync(request, cancellationToken);
+            await Task.Yield();
+            return response;
+        }
     }
 
     protected sealed class MemoryTokenStore : ITokenStore
