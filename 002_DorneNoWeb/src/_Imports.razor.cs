@@ -24,3 +24,8 @@ global using Microsoft.JSInterop;
 
 global using Radzen;
 global using Refit;
+
+// The parameter pages name DorneNo.Model's ParameterValue and ParameterType, whose names
+// Microsoft.AspNetCore.Components and Refit (both imported globally) also use.
+global using ParameterValue = DorneNo.Model.ParameterValue;
+global using ParameterType = DorneNo.Model.ParameterType;

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Http;
 using Radzen.Blazor;
+using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient;
 
@@ -70,4 +71,18 @@ public abstract class PatientPageTest : SignInPageTest
     }
 
     protected static string PageSize(Uri uri) => QueryHelpers.ParseQuery(uri.Query)["PageSize"];
+
+    /// <summary>
+    /// Waits until the last graph drawn with a series named key passes the check; a graph is drawn after its render.
+    /// </summary>
+    protected async Task UntilGraph(string key, Func<Dictionary<string, List<double>>, bool> check)
+    {
+        bool Drawn() => Context.JSInterop.Invocations["plotGraph"].Select(i => (Dictionary<string, List<double>>)i.Arguments[1])
+            .LastOrDefault(d => d.ContainsKey(key)) is { } graph && check(graph);
+        for (var waited = 0; waited < Wait.TotalMilliseconds && !Drawn(); waited += 50)
+        {
+            await Task.Delay(50);
+        }
+        Assert.True(Drawn(), key + " not drawn as expected");
+    }
 }

@@ -1,5 +1,6 @@
 using Bunit;
 using DorneNo.Model;
+using DorneNo.Tests.Pages.Patient;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Common;
 using DorneNo.Web.Pages;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient2;
 
-public class FeedbackPagesTests : Patient2PageTest
+public class FeedbackPagesTests : PatientPageTest
 {
     public FeedbackPagesTests(StandInFixture standIn) : base(standIn)
     {
@@ -18,7 +19,7 @@ public class FeedbackPagesTests : Patient2PageTest
     [Fact]
     public async Task TheMessagesLoadMoreWhenTheEndOfTheListIsReached()
     {
-        var api = await OpenJanAsync("patient");
+        var api = await OpenAsync("patient", Jan);
         for (var i = 0; i < 12; i++)
         {
             await api.SendFeedback(Jan, new Feedback { FeedbackInhoud = "Bericht " + i, Tab = "Zorgen", Type = "FeedbackDTO" });
@@ -34,7 +35,7 @@ public class FeedbackPagesTests : Patient2PageTest
     [Fact]
     public async Task WithOneDivisionTheProblemReportGoesToIt()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         AppState.Divisions = new() { new("ANT", "Antwerpen"), new("FED", "Federaal") };
         var page = Context.Render<MeldEenProbleem>();
         Assert.True(page.Find("#provincie").HasAttribute("disabled"));
@@ -50,7 +51,7 @@ public class FeedbackPagesTests : Patient2PageTest
     [Fact]
     public async Task AnEmptyDivisionAndAnInvalidEmailAreRefused()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         AppState.Divisions = new() { new("ANT", "Antwerpen"), new("LIM", "Limburg"), new("FED", "Federaal") };
         var page = Context.Render<MeldEenProbleem>();
 

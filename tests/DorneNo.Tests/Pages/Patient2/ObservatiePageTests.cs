@@ -1,6 +1,7 @@
 using Bunit;
 using DorneNo.Model.Api;
 using DorneNo.Model.Requests;
+using DorneNo.Tests.Pages.Patient;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Pages;
 using DorneNo.Web.Shared.ReageerKnop;
@@ -12,7 +13,7 @@ using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient2;
 
-public class ObservatiePageTests : Patient2PageTest
+public class ObservatiePageTests : PatientPageTest
 {
     public ObservatiePageTests(StandInFixture standIn) : base(standIn)
     {
@@ -27,7 +28,7 @@ public class ObservatiePageTests : Patient2PageTest
     [Fact]
     public async Task APatientSeesOnlyTheVisibleObservationsOfThePeriod()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
 
         var page = Context.Render<ObservatiePage>();
         page.WaitForAssertion(() => Assert.Contains("Decubitus hiel", page.Markup), Wait);
@@ -41,7 +42,7 @@ public class ObservatiePageTests : Patient2PageTest
     [Fact]
     public async Task AReactionIsSentWithItsAttachment()
     {
-        var api = await OpenJanAsync("doctor");
+        var api = await OpenAsync("doctor", Jan);
         var page = await ReactOnFirstObservationAsync(new byte[1000]);
 
         await page.Find("#reageeronitem form").SubmitAsync();
@@ -56,7 +57,7 @@ public class ObservatiePageTests : Patient2PageTest
     [Fact]
     public async Task TooLargeAnAttachmentIsRefused()
     {
-        var api = await OpenJanAsync("doctor");
+        var api = await OpenAsync("doctor", Jan);
         var before = (await Messages(api)).Count;
         var page = await ReactOnFirstObservationAsync(new byte[3 * 1024 * 1024]);
 

@@ -1,11 +1,12 @@
 using Bunit;
+using DorneNo.Tests.Pages.Patient;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Pages.ParameterPage;
 using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient2;
 
-public class ParameterPageTests : Patient2PageTest
+public class ParameterPageTests : PatientPageTest
 {
     public ParameterPageTests(StandInFixture standIn) : base(standIn)
     {
@@ -14,7 +15,7 @@ public class ParameterPageTests : Patient2PageTest
     [Fact]
     public async Task ShowsAGraphOrATablePerTypeWithBloodPressureAsUpperAndLower()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
 
         var page = Context.Render<ParameterPage>();
 
@@ -26,7 +27,7 @@ public class ParameterPageTests : Patient2PageTest
     [Fact]
     public async Task TheSourceAndPeriodFiltersReloadTheValues()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         var page = Context.Render<ParameterPage>();
         page.WaitForElement("#bron-EXTERN", Wait);
 
@@ -40,7 +41,7 @@ public class ParameterPageTests : Patient2PageTest
     [Fact]
     public async Task AddingBloodPressureSavesBothValuesAndShowsThemOnThePage()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         var page = Context.Render<ParameterPage>();
         page.WaitForElement("#add #parameter", Wait).Change("1");
 
@@ -55,7 +56,7 @@ public class ParameterPageTests : Patient2PageTest
     [Fact]
     public async Task AMeasurementDatedInTheFutureIsRefused()
     {
-        var api = await OpenJanAsync("patient");
+        var api = await OpenAsync("patient", Jan);
         var page = Context.Render<ParameterPage>();
         page.WaitForElement("#add #parameter", Wait).Change("3");
 
@@ -71,7 +72,7 @@ public class ParameterPageTests : Patient2PageTest
     [Fact]
     public async Task PrintingDownloadsThePdf()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         var download = Context.JSInterop.SetupModule("./_content/BlazorDownloadFile/downloadFile.js");
         var page = Context.Render<ParameterPage>();
         page.WaitForElement("#add #parameter", Wait);

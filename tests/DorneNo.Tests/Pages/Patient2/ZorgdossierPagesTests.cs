@@ -1,5 +1,6 @@
 using Bunit;
 using DorneNo.Model;
+using DorneNo.Tests.Pages.Patient;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Common;
 using DorneNo.Web.Pages.InfuusTherapie;
@@ -10,7 +11,7 @@ using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient2;
 
-public class ZorgdossierPagesTests : Patient2PageTest
+public class ZorgdossierPagesTests : PatientPageTest
 {
     public ZorgdossierPagesTests(StandInFixture standIn) : base(standIn)
     {
@@ -21,7 +22,7 @@ public class ZorgdossierPagesTests : Patient2PageTest
     [InlineData("main")]
     public async Task WoundCareWithoutAnIdOpensTheFirstDossierAndAddsOneSubmenuItemPerDossier(string dossierId)
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         AddMenuItemsEventArgs submenu = null;
         AppState.ExtraMenuItemsRequested += (_, e) => submenu = e;
 
@@ -38,7 +39,7 @@ public class ZorgdossierPagesTests : Patient2PageTest
     [Fact]
     public async Task WoundCareTabsShowTheDossiersData()
     {
-        await OpenJanAsync("patient");
+        await OpenAsync("patient", Jan);
         var page = Context.Render<WondZorgPage>(p => p.Add(x => x.DossierId, "WZ-1"));
         page.WaitForAssertion(() => Assert.Contains("Alginaat aanbrengen", page.Markup), Wait);
 
@@ -55,7 +56,7 @@ public class ZorgdossierPagesTests : Patient2PageTest
     [Fact]
     public async Task InfusionOpensTheDossierOfTheLinkWithItsTabs()
     {
-        await OpenJanAsync("doctor");
+        await OpenAsync("doctor", Jan);
         var page = Context.Render<InfuusTherapiePage>(p => p.Add(x => x.DossierId, "IT-1"));
 
         page.WaitForAssertion(() => Assert.Contains("Spoelen met 10 ml NaCl", page.Markup), Wait);
