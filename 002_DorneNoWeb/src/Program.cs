@@ -7,6 +7,7 @@ using DorneNo.Services;
 using DorneNo.Web.Common;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Microsoft.Extensions.DependencyInjection;
+using Refit;
 
 namespace DorneNo.Web
 {
@@ -60,8 +61,9 @@ namespace DorneNo.Web
             services.AddBlazorDownloadFile();
         }
 
+        // Refit wraps transport failures in ApiRequestException; the repositories handle the HttpRequestException itself.
         private static void AddApi<T>(IServiceCollection services, string address) where T : class =>
-            services.AddRefitGeneratedClient<T>()
+            services.AddRefitGeneratedClient<T>(new RefitSettings { TransportExceptionFactory = (request, exception, token) => exception })
                 .ConfigureHttpClient(client => client.BaseAddress = new Uri(address))
                 .AddHttpMessageHandler<AccessTokenHandler>();
     }

@@ -1,7 +1,11 @@
 using System.Net.Http.Headers;
 using System.Reflection;
 using Bunit;
+using System.Net;
+using System.Net.Sockets;
+using DorneNo.Model;
 using DorneNo.Model.Api;
+using DorneNo.Repositories;
 using DorneNo.Tests.Support;
 using DorneNo.Web;
 using Microsoft.AspNetCore.Components;
@@ -21,17 +25,19 @@ public class ProgramTests : IDisposable
 {
     private readonly BunitContext _context = new();
 
-    public ProgramTests()
+    public ProgramTests() => Configure(_context, "http://127.0.0.1:5080/");
+
+    private static void Configure(BunitContext context, string dorneNoAddress)
     {
         var configuration = new WebAssemblyHostConfiguration();
         configuration.AddInMemoryCollection(new Dictionary<string, string>
         {
-            ["Api:DorneNo"] = "http://127.0.0.1:5080/",
+            ["Api:DorneNo"] = dorneNoAddress,
             ["Api:MijnTvp"] = "http://127.0.0.1:5080/mijntvp/"
         });
         // The WebAssembly host registers IConfiguration itself.
-        _context.Services.AddSingleton<IConfiguration>(configuration);
-        Program.ConfigureServices(_context.Services, configuration);
+        context.Services.AddSingleton<IConfiguration>(configuration);
+        Program.ConfigureServices(context.Services, configuration);
     }
 
     public void Dispose() => _context.Dispose();
@@ -66,5 +72,25 @@ public class ProgramTests : IDisposable
 
         Assert.StartsWith("http://127.0.0.1:5080/", Assert.Single(backend.Sent).Uri.ToString());
         Assert.Equal("Bearer token-1", authorization?.ToString());
+    }
+
+    [Fact]
+    public async Task AnUnreachableBackendIsServerNotFound()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        using var context = new BunitContext();
+        Configure(context, $"http://127.0.0.1:{closedPort}/");
+        context.JSInterop.Setup<string>("sessionStorage.getItem", "access_token").SetResult(null);
+        var api = context.Services.GetRequiredService<IDorneNoApi>();
+        var repository = (UserRepository)context.Services.GetRequiredService<IUserRepository>();
+
+        var result = await repository.FetchOnce(() => api.GetAuthentication());
+
+        Assert.True(result.HasError);
+        Assert.Equal("Server not found", result.ErrorMessage);
+        Assert.Equal(ErrorType.NotFound, result.ErrorType);
     }
 }
