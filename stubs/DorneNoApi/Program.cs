@@ -106,6 +106,10 @@ public static class Program
                 .Select(v => $"{v.Tijdstip:dd/MM/yyyy HH:mm}  {v.ParameterType?.Omschrijving}: {v.Waarde} {v.ParameterType?.Eenheid}")
                 .Prepend($"Parameters van {p.Info.Voornaam} {p.Info.Naam}"))
         };
+        byte[] Schema(PatientData p) => Store.Pdf(p.Medicatie.MedicationForMainDivision.InBeheerMedicatiePerGroep.SelectMany(g => g.Medicatie)
+            .Concat(p.Medicatie.MedicationForMainDivision.NietInBeheerMedicatie)
+            .Select(m => $"{m.Naam}: {m.Inname}, {m.Van:dd/MM/yyyy} - {m.Tot:dd/MM/yyyy}")
+            .Prepend($"Medicatieschema van {p.Info.Voornaam} {p.Info.Naam}"));
         IResult Audits(HttpContext c, Func<Audit, bool> which) => A(c, s => Page(c, store.Audits
             .Where(a => which(a) && Within(a.CreationDate, c, "from", "to") && (!Eq(Q(c, "breakTheGlass"), "true") || a.BreakTheGlass))
             .OrderByDescending(a => a.CreationDate).Select(a => (AuditLog)a), a => a.Id));
@@ -205,7 +209,8 @@ public static class Program
         app.MapGet("/patients/{ssin}/aandoeningen", (HttpContext c, string ssin) => P(c, ssin, p =>
             Page(c, p.Aandoeningen.Where(a => Eq(a.Status, Q(c, "status"))).OrderByDescending(a => a.CreationDate), a => a.Id)));
         app.MapGet("/patients/{ssin}/medicatie", (HttpContext c, string ssin) => P(c, ssin, p => p.Medicatie));
-        app.MapGet("/patients/{ssin}/medicatie/pdf", (HttpContext c, string ssin) => P(c, ssin, p => (object)p.Pdf ?? Error(404, "Geen medicatieschema")));
+        app.MapGet("/patients/{ssin}/medicatie/pdf", (HttpContext c, string ssin) => P(c, ssin, p => p.Pdf == null ? Error(404, "Geen medicatieschema")
+            : new MedicatiePdf { Filename = p.Pdf.Filename, Data = Convert.ToBase64String(Schema(p)) }));
         app.MapGet("/patients/{ssin}/contactpersonen", (HttpContext c, string ssin) => P(c, ssin, p => p.Contacten));
         app.MapGet("/patients/{ssin}/departementen", (HttpContext c, string ssin) => P(c, ssin, p => p.Departementen));
         app.MapGet("/patients/{ssin}/externe-hulpverleners", (HttpContext c, string ssin) => P(c, ssin, p => p.Hulpverleners));

@@ -216,7 +216,7 @@ public class PatientData
     public List<Allergie> Allergieen { get; set; }
     public List<Aandoening> Aandoeningen { get; set; }
     public MedicatieOverview Medicatie { get; set; }
-    // null when the patient has no medication schema.
+    // null when the patient has no medication schema; the schema PDF is built from Medicatie.
     public MedicatiePdf Pdf { get; set; }
     public ContactPersonen Contacten { get; set; }
     public DepartementOverview Departementen { get; set; }

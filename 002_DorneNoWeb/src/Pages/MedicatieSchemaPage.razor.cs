@@ -314,7 +314,7 @@ public class MedicatieSchemaPage : ComponentBase
                 // class.
                 if (string.IsNullOrWhiteSpace(schema.ToedieningsmomentVrij))
                 {
-                    BuildScheduleCell(builder, 50, "grid-item Xitem flex-center column" + schema.Column, "item", schema.Column, schema.Aantal);
+                    BuildScheduleCell(builder, 50, "grid-item Xitem flex-center column" + (schema.Column + 1), "item", schema.Column, schema.Aantal);
                 }
                 else
                 {

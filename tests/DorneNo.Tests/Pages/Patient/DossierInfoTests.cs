@@ -50,7 +50,7 @@ public class DossierInfoTests : PatientPageTest
     }
 
     [Fact]
-    public async Task ScheduleCellsAreReadAsTheirMomentOfTheDay()
+    public async Task ScheduleCellsAreReadAndPlacedAsTheirMomentOfTheDay()
     {
         await OpenAsync("patient", Jan);
         var page = Render<MedicatieSchemaPage>();
@@ -65,6 +65,9 @@ public class DossierInfoTests : PatientPageTest
             $"{schema} {AppResources.VoorLabel} {AppResources.AvondLabel}",
             $"{schema} {AppResources.NachtLabel}"
         }, labels);
+        // app.css puts a columnN cell in grid column N: the text column, then moments 1 to 10.
+        Assert.Equal(new[] { "column2", "column2", "column8", "column11" },
+            page.FindAll(".grid-item").Select(c => c.ClassList.Single(n => n.StartsWith("column"))));
     }
 
     [Fact]
