@@ -31,7 +31,7 @@ namespace DorneNo.Web.AdminPages.FeedbackbeheerPage
         [Inject] private IStringLocalizer<AppResources> translator { get; set; }
         [Inject] private IFeedbackService FeedbackService { get; set; }
         /// <summary>
-        /// The search model outlives a lookup. Its Insz is reused as the key when saving.
+        /// The search model outlives a lookup. Saving uses the Insz of the loaded patient instead.
         /// </summary>
         public SearchFeedbackFormModel SearchFeedbackForm { get; set; } = new();
         public EditFeedbackFormModel EditFeedbackForm { get; set; } = new();
@@ -324,12 +324,12 @@ namespace DorneNo.Web.AdminPages.FeedbackbeheerPage
             // dropped by this update.
             var toegelatenRol = new FeedbackToegelatenRol
             {
-                Insz = SearchFeedbackForm.Insz,
+                Insz = FeedbackToegelatenRol.Insz,
                 Type = "InfoRollenPatientDTO",
                 FeedbackToegelatenRollen = AddUserRoleToList()
             };
 
-            var success = await FeedbackService.UpdateFeedbackToegelatenRol(SearchFeedbackForm.Insz, toegelatenRol);
+            var success = await FeedbackService.UpdateFeedbackToegelatenRol(FeedbackToegelatenRol.Insz, toegelatenRol);
 
             // The service reports failure as false rather than throwing here. Both outcomes are
             // shown only as a toast, and the form keeps its ticks.

@@ -55,7 +55,7 @@ public class AddNewUserForm : ComponentBase
         builder.AddAttribute(10, "Model", UserForm);
         // The callback runs only once DataAnnotationsValidator finds no errors, so SubmitForm
         // never sees a form that failed its annotations.
-        builder.AddAttribute(11, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Action(SubmitForm)));
+        builder.AddAttribute(11, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(SubmitForm)));
         builder.AddAttribute(12, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
         {
             // Without this validator the data annotations on NewUserForm are not checked, and the
@@ -141,7 +141,7 @@ public class AddNewUserForm : ComponentBase
             foreach (var rol in UserForm.Gebruikersrollen)
             {
                 formBuilder.OpenComponent<InputCheckbox>(79);
-                formBuilder.AddAttribute(80, "aria-label", (string)translator["VoornaamLabel"]);
+                formBuilder.AddAttribute(80, "aria-label", rol.Role.ToLower().Replace("_", " "));
                 // The role name serves as the id so the label's "for" below points at this
                 // checkbox; role names must therefore be unique.
                 formBuilder.AddAttribute(81, "id", rol.Role);
@@ -186,15 +186,14 @@ public class AddNewUserForm : ComponentBase
     }
 
     /// <summary>
-    /// async void because the EditForm callback is wrapped in a plain Action; an exception thrown
-    /// here is not awaited by the caller.
+    /// Returns a Task so the EditForm awaits it and an exception thrown here reaches the renderer.
     /// </summary>
-    private async void SubmitForm()
+    private async Task SubmitForm()
     {
         AddAdministratorModel admin = new AddAdministratorModel()
         {
             Type = "administratorDTO",
-            Id = AppState.CurrentDivision.Name + DateTime.Now.ToString("_dd_MM_yyyy_hh_mm_ss"),
+            Id = AppState.CurrentDivision.Name + DateTime.Now.ToString("_dd_MM_yyyy_HH_mm_ss"),
             Insz = UserForm.Insz,
             Naam = UserForm.Naam,
             Voornaam = UserForm.Voornaam,

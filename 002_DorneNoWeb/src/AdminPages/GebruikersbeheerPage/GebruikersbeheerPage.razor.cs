@@ -228,7 +228,7 @@ public class GebruikersbeheerPage : ComponentBase
     }
 
     /// <summary>
-    /// Called from an async void handler in the child, outside this component's event flow, so
+    /// Called from the submit handler of the child, outside this component's event flow, so
     /// StateHasChanged is needed to show the new row.
     /// </summary>
     private void AdminAddedEvent(Administrator administrator)

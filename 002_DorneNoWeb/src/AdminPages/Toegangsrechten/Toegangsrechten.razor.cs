@@ -89,6 +89,10 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
         /// only while a box differs from the loaded state.
         /// </summary>
         private HashSet<Tuple<DossierOnderdeel, string, bool>> ChangedDossiers = new HashSet<Tuple<DossierOnderdeel, string, bool>>();
+        /// <summary>
+        /// Set when a call of the current save or its reload fails, so no success is shown.
+        /// </summary>
+        private bool SaveFailed;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -222,6 +226,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             {
                 // On failure, DossierOnderdelen keeps its previous value, which is empty after
                 // ReloadData.
+                SaveFailed = true;
                 toastService.ShowError(translator["ErGingIetsMisOphalenDataError"]);
             }
             finally
@@ -260,8 +265,13 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
         {
             if (ChangedDossiers.Any())
             {
+                // The pending edits are taken out before the first call, so a click during the save
+                // neither changes the set being sent nor sends it twice.
+                var changes = ChangedDossiers;
+                ChangedDossiers = new HashSet<Tuple<DossierOnderdeel, string, bool>>();
+                SaveFailed = false;
                 // Changes are sent one at a time, in the set's enumeration order.
-                foreach (Tuple<DossierOnderdeel, string, bool> changedDossier in ChangedDossiers)
+                foreach (Tuple<DossierOnderdeel, string, bool> changedDossier in changes)
                 {
                     // Item3 is the old state: false means access is now being granted, true means
                     // it is being withdrawn.
@@ -290,6 +300,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             // A false result only shows a toast, and the loop continues with the next change.
             if (!resultaat)
             {
+                SaveFailed = true;
                 toastService.ShowError(translator["ErGingIetsMisLabel"]);
             }
         }
@@ -315,6 +326,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             }
             catch (ServiceException)
             {
+                SaveFailed = true;
                 toastService.ShowError(translator["ErGingIetsMisError"]);
             }
         }
@@ -341,8 +353,11 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             DossierOnderdelen = new List<DossierOnderdeel>();
             await LoadData();
             StateHasChanged();
-            // Shown once after the reload, whatever the individual calls returned.
-            toastService.ShowSuccess(translator["UpdateSuccesvolLabel"]);
+            // Shown once after the reload, only when no call failed.
+            if (!SaveFailed)
+            {
+                toastService.ShowSuccess(translator["UpdateSuccesvolLabel"]);
+            }
         }
     }
 }

@@ -176,34 +176,31 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
             builder.AddAttribute(4, CssScope);
             AddTextElement(builder, 5, "h3", translator["ZiekenhuisTitelLabel"]);
             builder.CloseElement();
-            // With an empty list only the title header is rendered. No column header, no loading
-            // indicator and no rows are shown.
-            if (Ziekenhuizen.Any())
+            // The column header and the list render also while loading and with an empty list, so
+            // the loading indicator and the "no data" item can show.
+            builder.OpenElement(10, "section");
+            builder.AddAttribute(11, CssScope);
+            builder.OpenElement(12, "header");
+            builder.AddAttribute(13, "class", "table");
+            builder.AddAttribute(14, CssScope);
+            AddTextElement(builder, 15, "strong", translator["NaamLabel"]);
+            AddTextElement(builder, 20, "strong", translator["RIZIVLabel"]);
+            AddTextElement(builder, 25, "strong", translator["StartdatumLabel"]);
+            AddTextElement(builder, 30, "strong", translator["EinddatumLabel"]);
+            if (IsUserAllowedToEditAndAdd)
             {
-                builder.OpenElement(10, "section");
-                builder.AddAttribute(11, CssScope);
-                builder.OpenElement(12, "header");
-                builder.AddAttribute(13, "class", "table");
-                builder.AddAttribute(14, CssScope);
-                AddTextElement(builder, 15, "strong", translator["NaamLabel"]);
-                AddTextElement(builder, 20, "strong", translator["RIZIVLabel"]);
-                AddTextElement(builder, 25, "strong", translator["StartdatumLabel"]);
-                AddTextElement(builder, 30, "strong", translator["EinddatumLabel"]);
-                if (IsUserAllowedToEditAndAdd)
-                {
-                    AddTextElement(builder, 35, "strong", translator["ActieLabel"], "actions");
-                }
-                builder.CloseElement();
-                builder.CloseElement();
-                builder.OpenElement(40, "ul");
-                builder.AddAttribute(41, CssScope);
-                builder.OpenComponent<Loading>(42);
-                builder.AddAttribute(43, "IsLoading", IsBusy);
-                builder.AddAttribute(44, "IsListItem", true);
-                builder.AddAttribute(45, "ChildContent", (RenderFragment)BuildZiekenhuisRows);
-                builder.CloseComponent();
-                builder.CloseElement();
+                AddTextElement(builder, 35, "strong", translator["ActieLabel"], "actions");
             }
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.OpenElement(40, "ul");
+            builder.AddAttribute(41, CssScope);
+            builder.OpenComponent<Loading>(42);
+            builder.AddAttribute(43, "IsLoading", IsBusy);
+            builder.AddAttribute(44, "IsListItem", true);
+            builder.AddAttribute(45, "ChildContent", (RenderFragment)BuildZiekenhuisRows);
+            builder.CloseComponent();
+            builder.CloseElement();
             builder.CloseElement();
             if (IsUserAllowedToEditAndAdd)
             {

@@ -40,6 +40,27 @@ public class BeheerTests : AdminPageTest
     }
 
     [Fact]
+    public async Task ABoxTickedWhileSavingLetsTheSaveFinish()
+    {
+        var api = await SignInAsAdminAsync("admins", "LIM");
+        var page = Render<ToegangsrechtenPage>();
+        AngleSharp.Dom.IElement Box(int role) => page.FindAll("tbody tr").Single(tr => tr.QuerySelector("th").TextContent == "Verslagen").QuerySelectorAll("input")[role];
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("tbody th"), th => th.TextContent == "Verslagen"), Wait);
+
+        await Box(3).ChangeAsync(new() { Value = true });
+        // In one turn of the renderer, so the second box is ticked while the first change is on its way.
+        await page.InvokeAsync(async () =>
+        {
+            var saving = page.Find("button.submitbtn").ClickAsync(new());
+            await Box(2).ChangeAsync(new() { Value = true });
+            await saving;
+        });
+
+        page.WaitForAssertion(() => Assert.Contains(AppResources.UpdateSuccesvolLabel, page.Markup), Wait);
+        Assert.Contains((await api.GetAllDossierOnderdelenAdmin()).Single(o => o.Id == "VERSLAGEN").DossierRechten, r => r.RolId == "ZORGTEAM");
+    }
+
+    [Fact]
     public async Task ThePatientFoundByInszGetsTheTickedFeedbackRoles()
     {
         var api = await SignInAsAdminAsync("admin", "ANT");
@@ -51,10 +72,14 @@ public class BeheerTests : AdminPageTest
         Assert.True(page.Find("#checkbox-arts").HasAttribute("checked"));
         await page.Find("#checkbox-patient").ChangeAsync(new() { Value = false });
         await page.Find("#checkbox-pharmacist").ChangeAsync(new() { Value = true });
+        var other = (await api.FindFeedbackToegelatenRol("48031500236")).FeedbackToegelatenRollen;
+        // Typed, not searched: the form still shows the patient found.
+        await page.Find("#insz").ChangeAsync(new() { Value = "48031500236" });
         await page.FindAll("form")[1].SubmitAsync();
 
         page.WaitForAssertion(() => Assert.Contains(AppResources.UpdateSuccesvolLabel, page.Markup), Wait);
         Assert.Equal(new[] { "ARTS", "APOTHEKER" }, (await api.FindFeedbackToegelatenRol("55120300318")).FeedbackToegelatenRollen);
+        Assert.Equal(other, (await api.FindFeedbackToegelatenRol("48031500236")).FeedbackToegelatenRollen);
     }
 
     [Fact]
