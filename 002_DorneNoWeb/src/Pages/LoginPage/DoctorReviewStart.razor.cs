@@ -252,12 +252,13 @@ public class DoctorLogin : ComponentBase
         {
 
             // The user object is fetched again before the list loads. If that fails, the patients
-            // are not loaded.
+            // are not loaded, and the empty list replaces the loading indicator.
             _appState.SetCurrentUser(await _userService.FetchUserObject());
             StateHasChanged();
         }
         catch (ServiceException ex)
         {
+            IsPatientsListVisible = true;
             await HandleError(ex);
             return;
         }
@@ -284,6 +285,9 @@ public class DoctorLogin : ComponentBase
             string exclusionIds = Patients.Select(c => c.Insz).Aggregate(String.Empty, (current, id) => current + id + ";");
             // Requests up to 40 patients per page. The false argument is passed as it stands.
             var patients = await _patientService.PatientsList(40, exclusionIds, false);
+            // A search run meanwhile has replaced the list, so this page is dropped.
+            if (!String.IsNullOrWhiteSpace(SearchQuery))
+                return;
             // Once the service reports no more results, further scroll triggers return early until
             // a new search resets the flag.
             HasLoadedAllPatients = !patients.HasMore;
@@ -386,7 +390,7 @@ public class DoctorLogin : ComponentBase
         }
 
         // Only these three refusals open the dialog that offers break-the-glass. Any other
-        // ServiceException message is ignored without feedback.
+        // ServiceException message gets the general error toast.
         if (new[] { "NoTherapeuticRelation", "ExclusionFound", "AuthorisationError" }.Contains(exception.Message))
         {
             string message;
@@ -459,6 +463,10 @@ public class DoctorLogin : ComponentBase
             {
                 await BreakTheGlass(patient);
             }
+        }
+        else
+        {
+            _toastService.ShowError(_translator["ErGingIetsMisOphalenDataError"]);
         }
     }
 
@@ -560,9 +568,13 @@ public class DoctorLogin : ComponentBase
             if (!result.HasError)
             {
                 // On success the selection is retried, which fetches the dossier sections again. A
-                // refusal leads back into HandleError, and an error result is dropped without a
-                // message.
+                // refusal leads back into HandleError, and an error result gets the general error
+                // toast.
                 SetPatient(patient);
+            }
+            else
+            {
+                _toastService.ShowError(_translator["ErGingIetsMisError"]);
             }
         }
     }

@@ -210,7 +210,7 @@ public class StartPage : ComponentBase
     {
 
         IsAuthenticating = true;
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
         var disco = await httpClient.GetDiscoveryDocumentAsync(new DiscoveryDocumentRequest
         {
             Address = _configuration["Oidc:DiscoveryDocument"]
@@ -287,7 +287,7 @@ public class StartPage : ComponentBase
         _appState.SetCurrentUser(authenticationResults);
         if (authenticationResults.PossibleRoles.Length == 1 || !string.IsNullOrWhiteSpace(authenticationResults.Role))
         {
-            await LoginAsRole(authenticationResults.PossibleRoles.First());
+            await LoginAsRole(string.IsNullOrWhiteSpace(authenticationResults.Role) ? authenticationResults.PossibleRoles.First() : authenticationResults.Role);
             return;
         }
         else
@@ -300,7 +300,7 @@ public class StartPage : ComponentBase
     private async Task LoginAsRole(string role, bool noRedirect = false)
     {
         var loginResult = await _mijnLorvirexApi.GetRoleExchange(role);
-        await UpdateTokens(loginResult, role.Equals("ADMIN"));
+        await UpdateTokens(loginResult, role == "ADMIN");
 
         if (role == "PATIENT")
         {

@@ -1,3 +1,8 @@
+using System.IO.Pipelines;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using Blazored.Toast;
 using Bunit;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Pages.LoginPage;
@@ -18,7 +23,9 @@ public class DoctorLoginTests : SignInPageTest
     {
         builder.OpenComponent<RadzenDialog>(0);
         builder.CloseComponent();
-        builder.OpenComponent<DoctorLogin>(1);
+        builder.OpenComponent<BlazoredToasts>(1);
+        builder.CloseComponent();
+        builder.OpenComponent<DoctorLogin>(2);
         builder.CloseComponent();
     });
 
@@ -84,5 +91,46 @@ public class DoctorLoginTests : SignInPageTest
 
         page.WaitForAssertion(() => Assert.Contains(AppResources.GeenTherapeutischeRelatie, page.Markup));
         Assert.DoesNotContain(page.FindAll("button"), b => b.TextContent.Contains(AppResources.BreakTheGlassLabel));
+    }
+
+    [Fact]
+    public void AFailedUserFetchEndsTheLoadingWithAnErrorToast()
+    {
+        AnswerWith(_ => new HttpResponseMessage(HttpStatusCode.NotFound));
+        AppState.SetCurrentUser(new() { Role = "DOCTOR" });
+
+        var page = RenderWithDialogs();
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains(AppResources.ErGingIetsMisOphalenDataError, page.Markup);
+            Assert.Contains(AppResources.GeenZoekResultatenLabel, page.Markup);
+        });
+    }
+
+    [Fact]
+    public async Task APageStillLoadingIsNotAddedToTheSearchResults()
+    {
+        var held = new Pipe();
+        var fake = AnswerWith(request => request.RequestUri.AbsolutePath switch
+        {
+            "/patients" => new HttpResponseMessage { Content = new StreamContent(held.Reader.AsStream()) },
+            "/patients/search" => FakeApiHandler.Json(JsonSerializer.Serialize(new[] { new { Insz = "48031500236", Voornaam = "Maria" } })),
+            _ => FakeApiHandler.Json("{}")
+        });
+        AppState.SetCurrentUser(new() { Role = "DOCTOR" });
+        var page = RenderWithDialogs();
+        await Until(() => fake.Sent.Any(s => s.Uri.AbsolutePath == "/patients"));
+
+        await page.Find("#insz").ChangeAsync(new ChangeEventArgs { Value = "48031500236" });
+        await page.Find("input[type=submit]").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Maria" }, Names(page)));
+        var login = page.FindComponent<DoctorLogin>();
+        var renders = login.RenderCount;
+        await held.Writer.WriteAsync(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new { HasMore = false, Payload = new[] { new { Insz = "71010100157", Voornaam = "Jan" } } })));
+        await held.Writer.CompleteAsync();
+
+        await Until(() => login.RenderCount > renders);
+        Assert.Equal(new[] { "Maria" }, Names(page));
     }
 }

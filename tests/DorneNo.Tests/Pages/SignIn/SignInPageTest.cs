@@ -70,6 +70,14 @@ public abstract class SignInPageTest : IDisposable
 
     protected AppState AppState => Context.Services.GetRequiredService<AppState>();
 
+    /// <summary>Answers the app's API calls with the fake instead of the stand-in; set up before any service is asked for.</summary>
+    protected FakeApiHandler AnswerWith(Func<HttpRequestMessage, HttpResponseMessage> answer)
+    {
+        var fake = new FakeApiHandler(answer);
+        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = fake));
+        return fake;
+    }
+
     /// <summary>Signs in at the stand-in as the user (in the role) and fills the token store and AppState as StartPage does.</summary>
     protected async Task<IDorneNoApi> SignInAsync(string userId, string role = null)
     {

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Pages.LoginPage;
 using Xunit;
@@ -43,5 +44,24 @@ public class StartPageTests : SignInPageTest
         await Until(() => Navigation.Uri.EndsWith("/?fromtemptoken=true"));
         Assert.Equal("71010100157", AppState.CurrentUser.Ssin);
         Assert.Equal("DOCTOR", AppState.CurrentUser.Role);
+    }
+
+    // A user with several roles whom the backend gives one exchanges to it; a temp token of a user given none, to none.
+    [Theory]
+    [InlineData("/login?code=code", "CARE_TEAM", "?role=CARE_TEAM")]
+    [InlineData("/login?temptoken=token", null, "")]
+    public async Task TheSignInExchangesToTheRoleTheBackendGivesTheUser(string url, string role, string exchange)
+    {
+        // The division names, kept for every page, stay the stand-in's.
+        DorneNo.Web.Common.AppState.Divisions ??= await StandIn.Api(await StandIn.SignInAsync("doctor")).GetDivisions();
+        var fake = AnswerWith(request => FakeApiHandler.Json(request.RequestUri.AbsolutePath == "/authentication"
+            ? JsonSerializer.Serialize(new { Role = role, PossibleRoles = new[] { "TRUSTEDPERSON", "CARE_TEAM" } })
+            : JsonSerializer.Serialize(new { AccessToken = "token" })));
+        Navigation.NavigateTo(url);
+
+        Context.Render<StartPage>();
+
+        await Until(() => Navigation.Uri == "http://localhost/selectpatient");
+        Assert.Equal(exchange, fake.Sent.Single(s => s.Uri.AbsolutePath == "/auth/role-exchange").Uri.Query);
     }
 }
