@@ -66,21 +66,27 @@ namespace DorneNo.Web.Pages
                 IsBusyAllergieen = true;
                 // Whether the current or the historical set is fetched depends on OnlyCurrentData,
                 // which the switch methods set before calling this.
-                var ret = await AllergieenService.FetchAllergieen(AppState.CurrentPatient.Insz, OnlyCurrentData);
-                _hasMoreItemsAllergieen = ret.HasMore;
+                var onlyCurrent = OnlyCurrentData;
+                var ret = await AllergieenService.FetchAllergieen(AppState.CurrentPatient.Insz, onlyCurrent);
 
-                if(OnlyCurrentData)
+                if(onlyCurrent)
                 {
                     // The cache and the displayed list are separate copies, so later AddRange
                     // calls from scrolling never grow the cache. The cache keeps only this first
                     // page.
-                    _currentAllergieCache = new System.Collections.Generic.List<Model.Allergie>(ret.Payload);
+                    (_currentAllergieCache, _currentAllergieHasMore) = (new System.Collections.Generic.List<Model.Allergie>(ret.Payload), ret.HasMore);
                 }
                 else
                 {
-                    _historyAllergieCache = new System.Collections.Generic.List<Model.Allergie>(ret.Payload);
+                    (_historyAllergieCache, _historyAllergieHasMore) = (new System.Collections.Generic.List<Model.Allergie>(ret.Payload), ret.HasMore);
                 }
 
+                // A filter switched away from meanwhile keeps the page in its cache only.
+                if (onlyCurrent != OnlyCurrentData)
+                {
+                    return;
+                }
+                _hasMoreItemsAllergieen = ret.HasMore;
                 // The new list replaces the displayed one instead of appending, so a reload never
                 // duplicates cards.
                 Allergieen = new System.Collections.Generic.List<Model.Allergie>(ret.Payload);
@@ -102,18 +108,23 @@ namespace DorneNo.Web.Pages
             try
             {
                 IsBusyAandoeningen = true;
-                var ret = await OverdraagbareAandoeningenService.FetchTransmittableDiseases(AppState.CurrentPatient.Insz, OnlyCurrentData);
-                _hasMoreItemsAandoeningen = ret.HasMore;
+                var onlyCurrent = OnlyCurrentData;
+                var ret = await OverdraagbareAandoeningenService.FetchTransmittableDiseases(AppState.CurrentPatient.Insz, onlyCurrent);
 
-                if (OnlyCurrentData)
+                if (onlyCurrent)
                 {
-                    _currentAandoeningCache = new System.Collections.Generic.List<Model.Aandoening>(ret.Payload);
+                    (_currentAandoeningCache, _currentAandoeningHasMore) = (new System.Collections.Generic.List<Model.Aandoening>(ret.Payload), ret.HasMore);
                 }
                 else
                 {
-                    _historyAandoeningCache = new System.Collections.Generic.List<Model.Aandoening>(ret.Payload);
+                    (_historyAandoeningCache, _historyAandoeningHasMore) = (new System.Collections.Generic.List<Model.Aandoening>(ret.Payload), ret.HasMore);
                 }
 
+                if (onlyCurrent != OnlyCurrentData)
+                {
+                    return;
+                }
+                _hasMoreItemsAandoeningen = ret.HasMore;
                 // Same rule as for allergies: the displayed list is a copy, separate from the
                 // cache.
                 Aandoeningen = new System.Collections.Generic.List<Model.Aandoening>(ret.Payload);
@@ -144,6 +155,10 @@ namespace DorneNo.Web.Pages
         bool _hasMoreItemsAllergieen;
         bool _hasMoreItemsAandoeningen;
 
+        // The flags that came with the cached first pages, restored with them
+        bool _currentAllergieHasMore, _historyAllergieHasMore;
+        bool _currentAandoeningHasMore, _historyAandoeningHasMore;
+
         async Task LoadMoreAllergies()
         {
             // Also stops a request when the last response said nothing remains.
@@ -162,7 +177,14 @@ namespace DorneNo.Web.Pages
 
                 // The current count is passed as the offset of the next page, so it must be read
                 // before AddRange changes it.
-                var ret = await AllergieenService.LoadMore(AppState.CurrentPatient.Insz, Allergieen.Count, ids, OnlyCurrentData);
+                var (onlyCurrent, count) = (OnlyCurrentData, Allergieen.Count);
+                var ret = await AllergieenService.LoadMore(AppState.CurrentPatient.Insz, count, ids, onlyCurrent);
+                // A page for a list that changed meanwhile (another filter, or a page that an
+                // earlier call already added) is dropped.
+                if (onlyCurrent != OnlyCurrentData || count != Allergieen.Count)
+                {
+                    return;
+                }
                 _hasMoreItemsAllergieen = ret.HasMore;
                 // New items are appended to what is already shown; the cache stays at the first
                 // page.
@@ -189,7 +211,12 @@ namespace DorneNo.Web.Pages
                 string ids = Aandoeningen.Select(c => c.Id).Aggregate(string.Empty, (current, id) => current + id + ";");
 
                 // Count is the offset of the next page and is read before the append.
-                var ret = await OverdraagbareAandoeningenService.LoadMore(AppState.CurrentPatient.Insz, Aandoeningen.Count, ids, OnlyCurrentData);
+                var (onlyCurrent, count) = (OnlyCurrentData, Aandoeningen.Count);
+                var ret = await OverdraagbareAandoeningenService.LoadMore(AppState.CurrentPatient.Insz, count, ids, onlyCurrent);
+                if (onlyCurrent != OnlyCurrentData || count != Aandoeningen.Count)
+                {
+                    return;
+                }
                 _hasMoreItemsAandoeningen = ret.HasMore;
                 Aandoeningen.AddRange(ret.Payload);
             }
@@ -220,15 +247,18 @@ namespace DorneNo.Web.Pages
             else
             {
                 Allergieen.AddRange(_historyAllergieCache);
+                _hasMoreItemsAllergieen = _historyAllergieHasMore;
             }
 
             if (_historyAandoeningCache == null || !_historyAandoeningCache.Any())
             {
                 await LoadDataAandoeningen();
             }
-            else
+            // Unless the user switched back while the allergies were loading.
+            else if (!OnlyCurrentData)
             {
                 Aandoeningen.AddRange(_historyAandoeningCache);
+                _hasMoreItemsAandoeningen = _historyAandoeningHasMore;
             }
         }
 
@@ -249,15 +279,17 @@ namespace DorneNo.Web.Pages
             else
             {
                 Allergieen.AddRange(_currentAllergieCache);
+                _hasMoreItemsAllergieen = _currentAllergieHasMore;
             }
 
             if (_currentAandoeningCache == null || !_currentAandoeningCache.Any())
             {
                 await LoadDataAandoeningen();
             }
-            else
+            else if (OnlyCurrentData)
             {
                 Aandoeningen.AddRange(_currentAandoeningCache);
+                _hasMoreItemsAandoeningen = _currentAandoeningHasMore;
             }
         }
 

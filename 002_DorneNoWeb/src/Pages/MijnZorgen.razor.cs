@@ -174,17 +174,20 @@ public class ZorgenPage : ComponentBase
         try
         {
             IsBusy = true;
-            var careResult = await ZorgService.FetchZorgen(AppState.CurrentPatient.Insz, _onlyCurrentZorgen);
-            // _hasMoreItems is reset on every fresh load, so the flag always refers to the tab
-            // that is currently active.
-            _hasMoreItems = careResult.HasMore;
-            // The first page is copied into the cache for the active tab. Zorgen gets its own
-            // separate copy, so Clear and AddRange on the list being shown leave the cache
+            var onlyCurrent = _onlyCurrentZorgen;
+            var careResult = await ZorgService.FetchZorgen(AppState.CurrentPatient.Insz, onlyCurrent);
+            // The first page is copied into the cache for the tab it was fetched for. Zorgen gets
+            // its own separate copy, so Clear and AddRange on the list being shown leave the cache
             // untouched.
-            if (_onlyCurrentZorgen)
+            if (onlyCurrent)
                 (_currentCareCache, _currentCareHasMore) = (new List<FullZorg>(careResult.Payload), careResult.HasMore);
             else
                 (_historyCareCache, _historyCareHasMore) = (new List<FullZorg>(careResult.Payload), careResult.HasMore);
+            // Only a tab still shown takes the page, so _hasMoreItems always refers to the tab
+            // that is currently active.
+            if (onlyCurrent != _onlyCurrentZorgen)
+                return;
+            _hasMoreItems = careResult.HasMore;
             Zorgen = new List<FullZorg>(careResult.Payload);
         }
         catch (ServiceException)
@@ -212,7 +215,12 @@ public class ZorgenPage : ComponentBase
             // "4;9;". Together with the current count, this lets the service skip items that are
             // already listed.
             var ids = Zorgen.Select(c => c.Id).Aggregate(string.Empty, (current, id) => current + id + ";");
-            var careResult = await ZorgService.LoadMore(AppState.CurrentPatient.Insz, Zorgen.Count, ids, _onlyCurrentZorgen);
+            var (onlyCurrent, count) = (_onlyCurrentZorgen, Zorgen.Count);
+            var careResult = await ZorgService.LoadMore(AppState.CurrentPatient.Insz, count, ids, onlyCurrent);
+            // A page for a list that changed meanwhile (another tab, or a page that an earlier
+            // call already added) is dropped.
+            if (onlyCurrent != _onlyCurrentZorgen || count != Zorgen.Count)
+                return;
             _hasMoreItems = careResult.HasMore;
             Zorgen.AddRange(careResult.Payload);
         }

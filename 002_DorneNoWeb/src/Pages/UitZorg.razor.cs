@@ -142,10 +142,16 @@ public class UitZorg : ComponentBase
             // The ids already shown are joined as "id;" segments. For ids 4 and 9 this gives
             // "4;9;", trailing separator included. Count serves as the offset.
             var ids = Statussen.Select(c => c.Id).Aggregate(string.Empty, (current, id) => current + $"{id};");
-            var response = await StatusService.LoadMore(AppState.CurrentPatient.Insz, Statussen.Count, ids);
+            var count = Statussen.Count;
+            var response = await StatusService.LoadMore(AppState.CurrentPatient.Insz, count, ids);
+            // No lock or in-flight flag is used, so two overlapping triggers can both fetch the
+            // same page; the one that returns after the other has added it drops it.
+            if (count != Statussen.Count)
+            {
+                return;
+            }
             _hasMoreItems = response.HasMore;
-            // Results are appended in place. No lock or in-flight flag is used, so two overlapping
-            // triggers can both fetch.
+            // Results are appended in place.
             Statussen.AddRange(response.Payload);
         }
         catch (ServiceException)

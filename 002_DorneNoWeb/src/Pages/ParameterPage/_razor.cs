@@ -49,6 +49,11 @@ namespace DorneNo.Web.Pages.ParameterPage
         public bool IsBusy { get; set; } = true;
 
         /// <summary>
+        /// Counts the loads started, so that only the latest one, for the latest filter, draws.
+        /// </summary>
+        private int _loads;
+
+        /// <summary>
         /// Sequence numbers are fixed per call site so the diff algorithm can match frames between
         /// renders; keep them unique and stable when editing, and never compute them from loop
         /// data.
@@ -225,10 +230,16 @@ namespace DorneNo.Web.Pages.ParameterPage
             try
             {
                 IsBusy = true;
+                var load = ++_loads;
                 string? fromDate = CalculateFromDate();
                 string? bronnen = CalculateBronnen();
                 string? hoedanigheden = CalculateHoedanigheden();
                 ParametersResult parameters = await ParameterService.FetchParameter(AppState.CurrentPatient.Insz, bronnen, hoedanigheden, fromDate);
+                // A load overtaken by a later filter change leaves the charts to that later load.
+                if (load != _loads)
+                {
+                    return;
+                }
                 // Sources are copied into the filter only on the first load, when the filter has
                 // none yet, and all start selected; later loads keep the user's choices.
                 if (parameters.Bronnen != null && Filter.Bronnen == null)
@@ -390,11 +401,11 @@ namespace DorneNo.Web.Pages.ParameterPage
                             Remark = x.Opmerking
                         }).ToList();
                 }
-                // type is dereferenced right away, so every type id present here must have at
-                // least one value with a ParameterType, or this throws a NullReferenceException.
+                // A type id without values, or whose values carry no ParameterType, gets a table
+                // without title or unit.
                 ParameterType? type = selectedValuesRaw.FirstOrDefault()?.ParameterType;
-                parameterGraphModel.Title = string.IsNullOrEmpty(parameterGraphModel.Title) ? type.Omschrijving : type.Omschrijving + "/" + parameterGraphModel.Title;
-                parameterGraphModel.Unit = type.Eenheid;
+                parameterGraphModel.Title = string.IsNullOrEmpty(parameterGraphModel.Title) ? type?.Omschrijving : type?.Omschrijving + "/" + parameterGraphModel.Title;
+                parameterGraphModel.Unit = type?.Eenheid;
                 parameterGraphModel.HasGraph = type?.Grafiek ?? false;
 
                 Parameters.Add(parameterGraphModel);
@@ -412,6 +423,11 @@ namespace DorneNo.Web.Pages.ParameterPage
             {
                 IsBusy = false;
                 InvokeAsync(StateHasChanged);
+                // Failures other than a ServiceException reach the framework, as on the first load.
+                if (res.Exception != null)
+                {
+                    DispatchExceptionAsync(res.Exception.InnerException!);
+                }
             });
         }
 

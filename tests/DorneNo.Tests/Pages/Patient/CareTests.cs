@@ -79,6 +79,21 @@ public class CareTests : PatientPageTest
     }
 
     [Fact]
+    public async Task AnAllergyFilterTakenFromItsCacheStillLoadsItsMoreItems()
+    {
+        Fake(request => Page(request, request.RequestUri.Query.Contains("ACTUEEL") ? 12 : 3));
+        var page = Render<AllergieenPage>();
+        page.WaitForAssertion(() => Assert.Equal(10, page.FindAll(".allergie-card").Count), Wait);
+        await page.Find("#filter-historiek").ChangeAsync(new());
+        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".allergie-card").Count), Wait);
+
+        await page.Find("#filter-actueel").ChangeAsync(new());
+        await ScrollToEnd(page);
+
+        page.WaitForAssertion(() => Assert.Equal(12, page.FindAll(".allergie-card").Count), Wait);
+    }
+
+    [Fact]
     public async Task ThePatientAndTheDoctorSeeTheProfiles()
     {
         await OpenAsync("patient", Jan);

@@ -1,3 +1,5 @@
+using System.IO.Pipelines;
+using System.Text.Json;
 using Bunit;
 using DorneNo.Tests.Pages.Patient;
 using DorneNo.Tests.Support;
@@ -37,6 +39,55 @@ public class ParameterPageTests : PatientPageTest
         page.Find("#periode-LastWeek").Change(true);
         page.WaitForAssertion(() => Assert.Contains("Geen parameters", page.Markup), Wait);
     }
+
+    [Fact]
+    public void ATypeWithoutValuesLeavesTheOtherTypesShown()
+    {
+        Fake(_ => Answer(("3", null), ("5", "Gewicht")));
+
+        var page = Context.Render<ParameterPage>();
+
+        page.WaitForAssertion(() => Assert.Contains("Gewicht", page.Markup), Wait);
+    }
+
+    [Fact]
+    public async Task AFilterChangedTwiceBeforeTheFirstAnswerShowsOnlyTheLastResult()
+    {
+        var (first, second) = (new Pipe(), new Pipe());
+        var answers = new Queue<HttpResponseMessage>(new[] { Answer(("5", "Gewicht")), Held(first), Held(second) });
+        Fake(_ => answers.Dequeue());
+        var page = Context.Render<ParameterPage>();
+        page.WaitForAssertion(() => Assert.Contains("Gewicht", page.Markup), Wait);
+
+        // Found and changed in one go, so no render from the first load renews the radios in between.
+        await page.InvokeAsync(() =>
+        {
+            page.Find("#periode-All").Change(true);
+            page.Find("#periode-LastWeek").Change(true);
+        });
+        // The first answer is handled (and rendered) before the last one arrives.
+        var renders = page.RenderCount;
+        await Release(first, Answer(("7", "Temperatuur")));
+        page.WaitForState(() => page.RenderCount > renders, Wait);
+        await Release(second, Answer(("5", "Gewicht"), ("6", "Pols")));
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Gewicht", "Pols" }, page.FindAll("article h4").Select(h => h.TextContent)), Wait);
+    }
+
+    /// <summary>An answer whose body arrives when it is released.</summary>
+    private static HttpResponseMessage Held(Pipe body) => new() { Content = new StreamContent(body.Reader.AsStream()) };
+
+    private static async Task Release(Pipe body, HttpResponseMessage answer)
+    {
+        await body.Writer.WriteAsync(await answer.Content.ReadAsByteArrayAsync());
+        await body.Writer.CompleteAsync();
+    }
+
+    /// <summary>The backend's parameters: per type id one value of the titled type, or no values without a title.</summary>
+    private static HttpResponseMessage Answer(params (string Type, string Title)[] types) => FakeApiHandler.Json(JsonSerializer.Serialize(new
+    {
+        Parameters = types.Select(t => new { ParameterTypeId = t.Type, Values = t.Title == null ? new object[0] : new object[] { new { Waarde = 1, ParameterType = new { Omschrijving = t.Title } } } })
+    }));
 
     [Fact]
     public async Task AddingBloodPressureSavesBothValuesAndShowsThemOnThePage()
