@@ -202,7 +202,7 @@ namespace DorneNo.Web.Pages.InfuusTherapie
                         {
                             __builder3.OpenElement(83, "p");
                             __builder3.AddAttribute(84, "b-htwm1rcu4o");
-                            __builder3.AddContent(85, new MarkupString(zorgInstructie.Beschrijving));
+                            __builder3.AddContent(85, zorgInstructie.Beschrijving);
                             __builder3.CloseElement();
                         }));
                         __builder2.CloseComponent();

@@ -268,39 +268,46 @@ namespace DorneNo.Web.Pages.InfuusTherapie
         {
             IsBusy = true;
 
-            switch (clickedTab)
+            try
             {
-                case TabName.Behandeling:
-                    // Both lists are replaced together by LoadBehandelingTab, so checking both for
-                    // null means this tab is fetched only once per dossier.
-                    if (FullZorgInstructies == null && FullObservaties == null)
-                    {
-                        await LoadBehandelingTab();
-                    }
-                    break;
+                switch (clickedTab)
+                {
+                    case TabName.Behandeling:
+                        // Both lists are replaced together by LoadBehandelingTab, so checking both for
+                        // null means this tab is fetched only once per dossier.
+                        if (FullZorgInstructies == null && FullObservaties == null)
+                        {
+                            await LoadBehandelingTab();
+                        }
+                        break;
 
-                case TabName.Fotos:
-                    if (Fotos == null)
-                    {
-                        await LoadFotoTab();
-                    }
-                    break;
+                    case TabName.Fotos:
+                        if (Fotos == null)
+                        {
+                            await LoadFotoTab();
+                        }
+                        break;
 
-                case TabName.Parameters:
-                    if (Parameters == null)
-                    {
-                        // DossierId comes from the route rather than _activeDossierId, so the
-                        // fetch follows whatever id is in the current URL.
-                        Parameters = await ZorgService.FetchZorgParameters(AppState.CurrentPatient.Insz, _dossierType, DossierId);
-                    }
-                    break;
+                    case TabName.Parameters:
+                        if (Parameters == null)
+                        {
+                            // DossierId comes from the route rather than _activeDossierId, so the
+                            // fetch follows whatever id is in the current URL.
+                            Parameters = await ZorgService.FetchZorgParameters(AppState.CurrentPatient.Insz, _dossierType, DossierId);
+                        }
+                        break;
 
-                case TabName.Documenten:
-                    if (Documenten == null)
-                    {
-                        Documenten = await ZorgService.FetchZorgDocumenten(AppState.CurrentPatient.Insz, _dossierType, DossierId);
-                    }
-                    break;
+                    case TabName.Documenten:
+                        if (Documenten == null)
+                        {
+                            Documenten = await ZorgService.FetchZorgDocumenten(AppState.CurrentPatient.Insz, _dossierType, DossierId);
+                        }
+                        break;
+                }
+            }
+            catch (ServiceException)
+            {
+                ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"]);
             }
 
             _currentTab = clickedTab;

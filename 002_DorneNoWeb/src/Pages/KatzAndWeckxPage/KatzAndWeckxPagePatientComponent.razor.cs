@@ -46,7 +46,7 @@ namespace DorneNo.Web.Pages.KatzAndWeckxPage
             __builder.AddContent(17, " ");
 
             __builder.OpenElement(18, "time");
-            __builder.AddAttribute(19, "datetime", beginDatum);
+            __builder.AddAttribute(19, "datetime", Profiel.DatumBegin.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             __builder.AddAttribute(20, "b-9ltgq9kpb6");
             __builder.AddContent(21, beginDatum);
             __builder.CloseElement();
@@ -54,7 +54,7 @@ namespace DorneNo.Web.Pages.KatzAndWeckxPage
             __builder.AddContent(22, " - ");
 
             __builder.OpenElement(23, "time");
-            __builder.AddAttribute(24, "datetime", eindDatum);
+            __builder.AddAttribute(24, "datetime", Profiel.DatumEinde.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             __builder.AddAttribute(25, "b-9ltgq9kpb6");
             __builder.AddContent(26, eindDatum);
             __builder.CloseElement();

@@ -57,7 +57,7 @@ public partial class WondZorgPage : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        if (_dossiers.Count > 0)
+        if (_dossiers?.Count > 0)
         {
             // "main" is the submenu's route for the dossier list. It, like no id at all, redirects
             // to the first dossier and pushes a new history entry.
@@ -193,40 +193,47 @@ public partial class WondZorgPage : ComponentBase
     private async Task LoadTabs(TabName clickedTab)
     {
         IsBusy = true;
-        switch (clickedTab)
+        try
         {
-            case TabName.BEHANDELING:
-                // The treatment tab is loaded only when both lists are null. LoadBehandelingTab
-                // always sets both to lists, even empty ones.
-                if (FullZorgInstructies == null && FullObservaties == null )
-                {
-                    await LoadBehandelingTab();
-                }
-                break;
-            case TabName.TIME:
-                if (TimeParameters == null)
-                {
-                    await LoadTimeTab();
-                }
-                break;
-            case TabName.FOTOS:
-                if (Fotos == null)
-                {
-                    await LoadFotoTab();
-                }
-                break;
-            case TabName.PARAMETERS:
-                if (Parameters == null)
-                {
-                    Parameters = await ZorgService.FetchZorgParameters(AppState.CurrentPatient.Insz, _dossierType, DossierId);
-                }
-                break;
-            case TabName.DOCUMENTEN:
-                if (Documenten == null)
-                {
-                    Documenten = await ZorgService.FetchZorgDocumenten(AppState.CurrentPatient.Insz, _dossierType, DossierId);
-                }
-                break;
+            switch (clickedTab)
+            {
+                case TabName.BEHANDELING:
+                    // The treatment tab is loaded only when both lists are null. LoadBehandelingTab
+                    // always sets both to lists, even empty ones.
+                    if (FullZorgInstructies == null && FullObservaties == null )
+                    {
+                        await LoadBehandelingTab();
+                    }
+                    break;
+                case TabName.TIME:
+                    if (TimeParameters == null)
+                    {
+                        await LoadTimeTab();
+                    }
+                    break;
+                case TabName.FOTOS:
+                    if (Fotos == null)
+                    {
+                        await LoadFotoTab();
+                    }
+                    break;
+                case TabName.PARAMETERS:
+                    if (Parameters == null)
+                    {
+                        Parameters = await ZorgService.FetchZorgParameters(AppState.CurrentPatient.Insz, _dossierType, DossierId);
+                    }
+                    break;
+                case TabName.DOCUMENTEN:
+                    if (Documenten == null)
+                    {
+                        Documenten = await ZorgService.FetchZorgDocumenten(AppState.CurrentPatient.Insz, _dossierType, DossierId);
+                    }
+                    break;
+            }
+        }
+        catch (ServiceException)
+        {
+            ToastService.ShowError(Translator["ErGingIetsMisOphalenDataError"]);
         }
 
         // Recorded after loading so that a later dossier switch reloads the tab the user last

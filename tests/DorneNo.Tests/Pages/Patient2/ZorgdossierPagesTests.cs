@@ -1,3 +1,5 @@
+using System.Net;
+using Blazored.Toast;
 using Bunit;
 using DorneNo.Model;
 using DorneNo.Tests.Pages.Patient;
@@ -5,6 +7,8 @@ using DorneNo.Tests.Support;
 using DorneNo.Web.Common;
 using DorneNo.Web.Pages.InfuusTherapie;
 using DorneNo.Web.Pages.WondZorgPage;
+using DorneNo.Web.wwwroot.Resources;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Http;
 using Xunit;
@@ -69,10 +73,11 @@ public class ZorgdossierPagesTests : PatientPageTest
 
     [Theory]
     [InlineData("[]")]
+    [InlineData("null")]
     [InlineData("{}", 500)]
     public void WithNoDossiersOrAFailingBackendTheDossierPagesStopLoading(string answer, int status = 200)
     {
-        var backend = new FakeApiHandler(_ => FakeApiHandler.Json(answer, (System.Net.HttpStatusCode)status));
+        var backend = new FakeApiHandler(r => r.RequestUri.AbsolutePath.Contains("/zorgdossiers/") ? FakeApiHandler.Json(answer, (HttpStatusCode)status) : FakeApiHandler.Json("[]"));
         Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = backend));
         AppState.SetCurrentUser(new UserConsumer { Role = "PATIENT" });
         AppState.SetCurrentPatient(new FullPatient { Insz = Jan });
@@ -83,5 +88,38 @@ public class ZorgdossierPagesTests : PatientPageTest
         wondzorg.WaitForAssertion(() => Assert.Empty(wondzorg.FindAll(".loadingspinner")), Wait);
         infuus.WaitForAssertion(() => Assert.Empty(infuus.FindAll(".loadingspinner")), Wait);
         Assert.Empty(Navigation.History);
+    }
+
+    [Theory]
+    [InlineData(typeof(WondZorgPage), "Wondzorg")]
+    [InlineData(typeof(InfuusTherapiePage), "Infuustherapie")]
+    public async Task ATabThatFailsToLoadShowsTheErrorAndAnotherDossierStillOpens(Type pageType, string type)
+    {
+        Fake(r => r.RequestUri.AbsolutePath switch
+        {
+            var path when path.EndsWith("/" + type) => FakeApiHandler.Json("[{\"Id\":\"D-1\",\"Titel\":\"Eerste\"},{\"Id\":\"D-2\",\"Titel\":\"Tweede\"}]"),
+            var path when path.EndsWith("/parameters") => FakeApiHandler.Json("{}", HttpStatusCode.InternalServerError),
+            var path when path.EndsWith("/behandeling") => FakeApiHandler.Json("{}"),
+            _ => FakeApiHandler.Json("[]")
+        });
+        var toasts = Context.Render<BlazoredToasts>();
+        var page = Context.Render<DynamicComponent>(p => p.Add(x => x.Type, pageType).Add(x => x.Parameters, new Dictionary<string, object> { ["DossierId"] = "D-1" }));
+        page.WaitForAssertion(() => Assert.Equal("Eerste", AppState.CurrentPageTitle), Wait);
+
+        await page.Find("label[for=radio-parameters]").ClickAsync(new());
+        toasts.WaitForAssertion(() => Assert.Contains(AppResources.ErGingIetsMisOphalenDataError, toasts.Markup), Wait);
+        Assert.Empty(page.FindAll(".loadingspinner"));
+        page.Render(p => p.Add(x => x.Parameters, new Dictionary<string, object> { ["DossierId"] = "D-2" }));
+        page.WaitForAssertion(() => Assert.Equal("Tweede", AppState.CurrentPageTitle), Wait);
+    }
+
+    [Fact]
+    public void CareInstructionsShowTheirTextAsWritten()
+    {
+        var instructie = new FullZorgInstructie { DatumBegin = new DateTime(2025, 5, 1), Beschrijving = "Verband <b>dagelijks</b> wisselen" };
+
+        var page = Context.Render<DorneNo.Web.Pages.InfuusTherapie.BehandelingPage>(p => p.Add(x => x.FullZorgInstructies, new List<FullZorgInstructie> { instructie }));
+
+        Assert.Contains(instructie.Beschrijving, page.Find("section.behandeling").TextContent);
     }
 }
