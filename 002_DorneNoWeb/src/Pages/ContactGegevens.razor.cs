@@ -43,6 +43,12 @@ public class ContactGegevens : ComponentBase
     private DepartementOverview _lorvirexContactsCache;
     private ExterneHulpverlener _externalContactsCache;
 
+    /// <summary>
+    /// Counts the tab builds started. A build whose fetch returns after a later build started adds
+    /// nothing, so a slow fetch cannot mix its cards into the tab clicked since.
+    /// </summary>
+    private int _tabBuilds;
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "div");
@@ -159,13 +165,15 @@ public class ContactGegevens : ComponentBase
     }
 
     /// <summary>
-    /// After access rights change, the contact-person cache is refetched first. The first visible
-    /// tab is then rebuilt, so the view returns to that tab rather than the one open before.
+    /// After access rights change, the contact-person cache is refetched first. The contact-person
+    /// tab, which holds the changed card, is then rebuilt unless another tab was clicked meanwhile.
     /// </summary>
     public async void ToegangsRechtedUpdated()
     {
+        var build = _tabBuilds;
         await LoadContactpersonen();
-        LoadFirstTab();
+        if (build == _tabBuilds)
+            await ConstructContactsLORVIREX();
     }
 
     /// <summary>
@@ -180,6 +188,8 @@ public class ContactGegevens : ComponentBase
             await ConstructContactsLORVIREX();
         else if(AppState.ExterneHulpVerlenersZichtbaar)
             await ConstructExternalContacts();
+        else
+            IsBusy = false;
     }
 
     private async Task LoadContactsLORVIREX()
@@ -240,6 +250,7 @@ public class ContactGegevens : ComponentBase
 
     private async Task ConstructExternalContacts()
     {
+        var build = ++_tabBuilds;
         Contacts.Clear();
         AppState.SetPageTitle(translator["ExterneHulpVerlenersLabel"]);
 
@@ -247,6 +258,7 @@ public class ContactGegevens : ComponentBase
         if (_externalContactsCache == null || _externalContactsCache.ExternalRescuersForMainDivision == null)
         {
             await LoadContactsExterneHulpverleners();
+            if (build != _tabBuilds) return;
         }
 
         // If the fetch failed, the method returns with Contacts already cleared, so the empty card
@@ -267,12 +279,14 @@ public class ContactGegevens : ComponentBase
 
     private async Task ConstructContactsLORVIREX()
     {
+        var build = ++_tabBuilds;
         Contacts.Clear();
         AppState.SetPageTitle(translator["ContactPersonenLabel"]);
 
         if (_patientContactsCache == null || _patientContactsCache.ContactsForMainDivision == null)
         {
             await LoadContactpersonen();
+            if (build != _tabBuilds) return;
         }
 
         // This has the same rule as the external tab. Without main-division data nothing is added,
@@ -332,6 +346,7 @@ public class ContactGegevens : ComponentBase
 
     private async Task ConstructContacts()
     {
+        var build = ++_tabBuilds;
         Contacts.Clear();
         AppState.SetPageTitle(ContactgegevensLabel);
 
@@ -341,6 +356,7 @@ public class ContactGegevens : ComponentBase
         if (_lorvirexContactsCache == null || !_lorvirexContactsCache.DepartmentsForOtherDivision.Any())
         {
             await LoadContactsLORVIREX();
+            if (build != _tabBuilds) return;
         }
 
         // A failed first load leaves the cache null, and the tab stays empty.

@@ -119,7 +119,7 @@ namespace DorneNo.Web.Shared
                     builder.AddAttribute(30, "class", "remark");
                     builder.AddAttribute(31, Scope);
                     builder.OpenElement(32, "label");
-                    builder.AddAttribute(33, "for", "IsVertrouwensPersoon");
+                    builder.AddAttribute(33, "for", "IsVertrouwensPersoon" + item.Insz);
                     builder.AddAttribute(34, Scope);
                     builder.AddContent(35, (string)translator["HeefttoegangtotuwgegevensLabel"]);
                     builder.CloseElement();
@@ -131,7 +131,7 @@ namespace DorneNo.Web.Shared
                     builder.AddAttribute(39, "disabled", item.AccessRights);
                     // Checked state comes from IsTrustedPerson, which is also what
                     // ToegangsRechtenUpdated tests to choose between revoking and granting.
-                    builder.AddAttribute(40, "id", "IsVertrouwensPersoon");
+                    builder.AddAttribute(40, "id", "IsVertrouwensPersoon" + item.Insz);
                     builder.AddAttribute(41, "checked", item.IsTrustedPerson);
                     // The lambda captures this pass's item, so each checkbox acts on its own
                     // contact. The ChangeEventArgs value is ignored; the stored flag decides the

@@ -77,7 +77,8 @@ public partial class ReageerKnop : ComponentBase
         {
             // OpenReadStream throws when the file exceeds the MaxFileSizeBuffer limit. Both config
             // values must parse as numbers or this handler throws.
-            await imgFile.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"])).ReadExactlyAsync(buffers);
+            await using var stream = imgFile.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"]));
+            await stream.ReadExactlyAsync(buffers);
         }
         catch (IOException)
         {

@@ -1,3 +1,6 @@
+using System.IO.Pipelines;
+using System.Net;
+using System.Text;
 using Bunit;
 using DorneNo.Tests.Support;
 using DorneNo.Web.Common;
@@ -124,14 +127,35 @@ public class DossierInfoTests : PatientPageTest
         await page.FindAll("button").First(b => b.TextContent.Contains(AppResources.JaLabel)).ClickAsync(new());
 
         await Until(async () => (await api.GetContactpersonen(Jan)).ContactsForMainDivision.Contacten.Single(c => c.FullName == "Marc Peeters").Toegangsrecht != null);
-        // The page reloads onto its first tab; there the right just given can be taken back.
-        page.WaitForAssertion(() => Assert.Contains("Smets", page.Markup), Wait);
-        await page.Find("label[for=radio-private]").ClickAsync(new());
+        // The page reloads the contact persons' tab it shows; there the right just given can be taken back.
         page.WaitForAssertion(() =>
         {
             var box = page.FindAll(".contactgegevens_card li.content").First(c => c.TextContent.Contains("Marc Peeters")).QuerySelector("input[type=checkbox]");
             Assert.True(box.HasAttribute("checked") && !box.HasAttribute("disabled"));
         }, Wait);
+        Assert.DoesNotContain("Smets", page.Markup);
+    }
+
+    [Fact]
+    public async Task ATabClickedWhileAnotherTabStillLoadsShowsOnlyItsOwnCards()
+    {
+        var persons = new Pipe();
+        Fake(request => request.RequestUri.AbsolutePath.EndsWith("/contactpersonen")
+            ? new HttpResponseMessage(HttpStatusCode.OK) { Content = new StreamContent(persons.Reader.AsStream()) }
+            : FakeApiHandler.Json("{\"DepartmentForMainDivision\":{\"Division\":\"ANT\",\"DepartementContacts\":[{\"Naam\":\"Smets\",\"Departement\":{\"Naam\":\"Antwerpen\"}}]}}"));
+        AppState.ContactGegevensLORVIREXZichtbaar = AppState.ContactpersonenZichtbaar = true;
+        AppState.Divisions = new() { new FullDivisionName("ANT", "Antwerpen") };
+        var page = Render<ContactGegevens>();
+        page.WaitForAssertion(() => Assert.Contains("Smets", page.Markup), Wait);
+
+        var contactPersons = page.Find("label[for=radio-private]").ClickAsync(new());
+        await page.Find("label[for=radio-lorvirex]").ClickAsync(new());
+        await persons.Writer.WriteAsync(Encoding.UTF8.GetBytes("{\"ContactsForMainDivision\":{\"Division\":\"ANT\",\"Contacten\":[{\"FullName\":\"Marc Peeters\"}]}}"));
+        await persons.Writer.CompleteAsync();
+        await contactPersons;
+
+        Assert.Contains("Smets", page.Markup);
+        Assert.DoesNotContain("Marc Peeters", page.Markup);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Bunit;
 using DorneNo.Model;
 using DorneNo.Tests.Support;
@@ -24,6 +25,10 @@ public class NavMenuTests : SignInPageTest
         AppState.SetCurrentPatient(await api.GetAlgemeneInfo(ssin));
         Routing.CreateMenu(await api.GetDossieronderdelen(ssin, "DOCTOR"));
     }
+
+    /// <summary>The handlers an event of the source still calls; null when none.</summary>
+    private static object Handlers(object source, string eventName)
+        => source.GetType().GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
 
     [Fact]
     public async Task TheMenuOfTheChosenPatientLeadsBackToTheListAndToHelpAndDisclaimer()
@@ -85,6 +90,20 @@ public class NavMenuTests : SignInPageTest
 
         Assert.Equal("http://localhost/login", Navigation.Uri);
         Assert.Null(AppState.CurrentUser);
+    }
+
+    [Fact]
+    public async Task ARemovedMenuAndHeaderStopListeningToTheAppState()
+    {
+        await ChoosePatientAsync("48031500236");
+        Context.Render<NavMenu>();
+        Context.Render<PageHeader>();
+
+        await Context.DisposeComponentsAsync();
+
+        Assert.Null(Handlers(AppState, "OnChange"));
+        Assert.Null(Handlers(AppState, "ExtraMenuItemsRequested"));
+        Assert.Null(Handlers(Routing, "OnChange"));
     }
 
     [Fact]
