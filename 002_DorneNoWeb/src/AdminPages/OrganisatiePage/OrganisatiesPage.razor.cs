@@ -76,127 +76,130 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
             builder.CloseElement();
             builder.CloseElement();
 
-            // The header row and the list render also while loading and with an empty list, so
-            // the loading indicator and the "no data" item can show.
-            builder.OpenElement(8, "section");
-            builder.AddAttribute(9, CssScope);
-            builder.OpenElement(10, "header");
-            builder.AddAttribute(11, "class", "table");
-            builder.AddAttribute(12, CssScope);
-            builder.OpenElement(13, "strong");
-            builder.AddAttribute(14, CssScope);
-            builder.AddContent(15, translator["NaamLabel"].Value);
-            builder.CloseElement();
-            builder.AddMarkupContent(16, "\r\n");
-            builder.OpenElement(17, "strong");
-            builder.AddAttribute(18, CssScope);
-            builder.AddContent(19, translator["KBONummerLabel"].Value);
-            builder.CloseElement();
-            builder.AddMarkupContent(20, "\r\n");
-            builder.OpenElement(21, "strong");
-            builder.AddAttribute(22, CssScope);
-            builder.AddContent(23, translator["StartdatumLabel"].Value);
-            builder.CloseElement();
-            builder.AddMarkupContent(24, "\r\n");
-            builder.OpenElement(25, "strong");
-            builder.AddAttribute(26, CssScope);
-            builder.AddContent(27, translator["EinddatumLabel"].Value);
-            builder.CloseElement();
-            // The action column header appears only for division administrators. It has to
-            // match the per-row action cell rendered under the same condition, or the columns
-            // fall out of line.
-            if (IsUserAllowedToEditAndAdd)
+            // The header row and the list are rendered only when at least one organisation is
+            // loaded.
+            if (Organisaties.Any())
             {
-                builder.OpenElement(28, "strong");
-                builder.AddAttribute(29, "class", "actions");
-                builder.AddAttribute(30, CssScope);
-                builder.AddContent(31, translator["ActieLabel"].Value);
+                builder.OpenElement(8, "section");
+                builder.AddAttribute(9, CssScope);
+                builder.OpenElement(10, "header");
+                builder.AddAttribute(11, "class", "table");
+                builder.AddAttribute(12, CssScope);
+                builder.OpenElement(13, "strong");
+                builder.AddAttribute(14, CssScope);
+                builder.AddContent(15, translator["NaamLabel"].Value);
                 builder.CloseElement();
-            }
-            builder.CloseElement();
-            builder.CloseElement();
-            builder.AddMarkupContent(32, "\r\n");
-
-            builder.OpenElement(33, "ul");
-            builder.AddAttribute(34, CssScope);
-            // The Loading component wraps the rows, and IsBusy decides whether it shows the
-            // rows or its loading state.
-            builder.OpenComponent<Loading>(35);
-            builder.AddAttribute(36, "IsLoading", IsBusy);
-            builder.AddAttribute(37, "IsListItem", true);
-            builder.AddAttribute(38, "ChildContent", (RenderFragment)(listBuilder =>
-            {
-                if (Organisaties.Any())
+                builder.AddMarkupContent(16, "\r\n");
+                builder.OpenElement(17, "strong");
+                builder.AddAttribute(18, CssScope);
+                builder.AddContent(19, translator["KBONummerLabel"].Value);
+                builder.CloseElement();
+                builder.AddMarkupContent(20, "\r\n");
+                builder.OpenElement(21, "strong");
+                builder.AddAttribute(22, CssScope);
+                builder.AddContent(23, translator["StartdatumLabel"].Value);
+                builder.CloseElement();
+                builder.AddMarkupContent(24, "\r\n");
+                builder.OpenElement(25, "strong");
+                builder.AddAttribute(26, CssScope);
+                builder.AddContent(27, translator["EinddatumLabel"].Value);
+                builder.CloseElement();
+                // The action column header appears only for division administrators. It has to
+                // match the per-row action cell rendered under the same condition, or the columns
+                // fall out of line.
+                if (IsUserAllowedToEditAndAdd)
                 {
-                    foreach (var organisatie in Organisaties)
+                    builder.OpenElement(28, "strong");
+                    builder.AddAttribute(29, "class", "actions");
+                    builder.AddAttribute(30, CssScope);
+                    builder.AddContent(31, translator["ActieLabel"].Value);
+                    builder.CloseElement();
+                }
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(32, "\r\n");
+
+                builder.OpenElement(33, "ul");
+                builder.AddAttribute(34, CssScope);
+                // The Loading component wraps the rows, and IsBusy decides whether it shows the
+                // rows or its loading state.
+                builder.OpenComponent<Loading>(35);
+                builder.AddAttribute(36, "IsLoading", IsBusy);
+                builder.AddAttribute(37, "IsListItem", true);
+                builder.AddAttribute(38, "ChildContent", (RenderFragment)(listBuilder =>
+                {
+                    if (Organisaties.Any())
                     {
-                        listBuilder.OpenElement(39, "li");
-                        listBuilder.AddAttribute(40, "class", "table");
-                        listBuilder.AddAttribute(41, CssScope);
-                        listBuilder.OpenElement(42, "div");
-                        listBuilder.AddAttribute(43, CssScope);
-                        listBuilder.AddContent(44, organisatie.Naam);
-                        listBuilder.CloseElement();
-                        listBuilder.AddMarkupContent(45, "\r\n");
-                        listBuilder.OpenElement(46, "div");
-                        listBuilder.AddAttribute(47, CssScope);
-                        listBuilder.AddContent(48, organisatie.IdNummer);
-                        listBuilder.CloseElement();
-                        listBuilder.AddMarkupContent(49, "\r\n");
-                        listBuilder.OpenElement(50, "time");
-                        // The datetime attribute receives the DateTime value itself. The
-                        // visible text is formatted separately.
-                        listBuilder.AddAttribute(51, "datetime", organisatie.StartDatum);
-                        listBuilder.AddAttribute(52, CssScope);
-                        // The invariant culture fixes the format to day/month/year with
-                        // slashes, whatever the browser culture.
-                        listBuilder.AddContent(53, organisatie.StartDatum.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
-                        listBuilder.CloseElement();
-                        listBuilder.AddMarkupContent(54, "\r\n");
-                        listBuilder.OpenElement(55, "time");
-                        listBuilder.AddAttribute(56, "datetime", organisatie.DatumEinde);
-                        listBuilder.AddAttribute(57, CssScope);
-                        listBuilder.AddContent(58, organisatie.DatumEinde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
-                        listBuilder.CloseElement();
-                        if (IsUserAllowedToEditAndAdd)
+                        foreach (var organisatie in Organisaties)
                         {
-                            listBuilder.OpenElement(59, "div");
-                            listBuilder.AddAttribute(60, "class", "actions");
-                            listBuilder.AddAttribute(61, CssScope);
-                            listBuilder.OpenElement(62, "button");
-                            listBuilder.AddAttribute(63, "class", "btn btn-link");
-                            // The lambda captures this loop's organisatie. C# gives each
-                            // foreach iteration its own variable, so every button acts on its
-                            // own row.
-                            listBuilder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Edit(organisatie)));
-                            listBuilder.AddAttribute(65, CssScope);
-                            listBuilder.AddContent(66, translator["EditLabel"].Value);
+                            listBuilder.OpenElement(39, "li");
+                            listBuilder.AddAttribute(40, "class", "table");
+                            listBuilder.AddAttribute(41, CssScope);
+                            listBuilder.OpenElement(42, "div");
+                            listBuilder.AddAttribute(43, CssScope);
+                            listBuilder.AddContent(44, organisatie.Naam);
                             listBuilder.CloseElement();
-                            listBuilder.AddMarkupContent(67, "\r\n");
-                            listBuilder.OpenElement(68, "button");
-                            listBuilder.AddAttribute(69, "class", "btn btn-link");
-                            // Removal passes the same instance that the list holds.
-                            // RemoveOrganisatie depends on this, because it removes by
-                            // reference.
-                            listBuilder.AddAttribute(70, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveOrganisatie(organisatie)));
-                            listBuilder.AddAttribute(71, CssScope);
-                            listBuilder.AddContent(72, translator["VerwijderenLabel"].Value);
+                            listBuilder.AddMarkupContent(45, "\r\n");
+                            listBuilder.OpenElement(46, "div");
+                            listBuilder.AddAttribute(47, CssScope);
+                            listBuilder.AddContent(48, organisatie.IdNummer);
                             listBuilder.CloseElement();
+                            listBuilder.AddMarkupContent(49, "\r\n");
+                            listBuilder.OpenElement(50, "time");
+                            // The datetime attribute receives the DateTime value itself. The
+                            // visible text is formatted separately.
+                            listBuilder.AddAttribute(51, "datetime", organisatie.StartDatum);
+                            listBuilder.AddAttribute(52, CssScope);
+                            // The invariant culture fixes the format to day/month/year with
+                            // slashes, whatever the browser culture.
+                            listBuilder.AddContent(53, organisatie.StartDatum.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
+                            listBuilder.CloseElement();
+                            listBuilder.AddMarkupContent(54, "\r\n");
+                            listBuilder.OpenElement(55, "time");
+                            listBuilder.AddAttribute(56, "datetime", organisatie.DatumEinde);
+                            listBuilder.AddAttribute(57, CssScope);
+                            listBuilder.AddContent(58, organisatie.DatumEinde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
+                            listBuilder.CloseElement();
+                            if (IsUserAllowedToEditAndAdd)
+                            {
+                                listBuilder.OpenElement(59, "div");
+                                listBuilder.AddAttribute(60, "class", "actions");
+                                listBuilder.AddAttribute(61, CssScope);
+                                listBuilder.OpenElement(62, "button");
+                                listBuilder.AddAttribute(63, "class", "btn btn-link");
+                                // The lambda captures this loop's organisatie. C# gives each
+                                // foreach iteration its own variable, so every button acts on its
+                                // own row.
+                                listBuilder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Edit(organisatie)));
+                                listBuilder.AddAttribute(65, CssScope);
+                                listBuilder.AddContent(66, translator["EditLabel"].Value);
+                                listBuilder.CloseElement();
+                                listBuilder.AddMarkupContent(67, "\r\n");
+                                listBuilder.OpenElement(68, "button");
+                                listBuilder.AddAttribute(69, "class", "btn btn-link");
+                                // Removal passes the same instance that the list holds.
+                                // RemoveOrganisatie depends on this, because it removes by
+                                // reference.
+                                listBuilder.AddAttribute(70, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveOrganisatie(organisatie)));
+                                listBuilder.AddAttribute(71, CssScope);
+                                listBuilder.AddContent(72, translator["VerwijderenLabel"].Value);
+                                listBuilder.CloseElement();
+                                listBuilder.CloseElement();
+                            }
                             listBuilder.CloseElement();
                         }
+                    }
+                    else
+                    {
+                        listBuilder.OpenElement(73, "li");
+                        listBuilder.AddAttribute(74, CssScope);
+                        listBuilder.AddContent(75, translator["GeenGegevensBeschikbaarLabel"].Value);
                         listBuilder.CloseElement();
                     }
-                }
-                else
-                {
-                    listBuilder.OpenElement(73, "li");
-                    listBuilder.AddAttribute(74, CssScope);
-                    listBuilder.AddContent(75, translator["GeenGegevensBeschikbaarLabel"].Value);
-                    listBuilder.CloseElement();
-                }
-            }));
-            builder.CloseComponent();
-            builder.CloseElement();
+                }));
+                builder.CloseComponent();
+                builder.CloseElement();
+            }
             builder.CloseElement();
 
             if (IsUserAllowedToEditAndAdd)
