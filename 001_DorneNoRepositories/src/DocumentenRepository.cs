@@ -46,8 +46,8 @@ namespace DorneNo.Repositories
             {
                 // No BaseAddress is set, so path must be absolute; a relative one throws outside
                 // what Call catches.
-                var client = new HttpClient();
-                var response = await client.GetAsync(path).ConfigureAwait(false);
+                using var client = new HttpClient();
+                using var response = await client.GetAsync(path).ConfigureAwait(false);
                 // A non-success status is not an error here: Content is null while HasError stays
                 // false.
                 if (response.IsSuccessStatusCode)

@@ -153,9 +153,17 @@ namespace DorneNo.Repositories
                 return GetErrorMessage(exception.StatusCode);
             }
 
-            // Case-sensitive deserialization; a body that is not JSON throws out of Call. An
-            // ErrorCode of 0 falls back to HttpStatus.
-            var exceptionDto = JsonSerializer.Deserialize<ApiExceptionDto>(exception.Content);
+            // Case-sensitive deserialization; a body that is not JSON, such as a gateway's error
+            // page, falls back to the status code. An ErrorCode of 0 falls back to HttpStatus.
+            ApiExceptionDto exceptionDto;
+            try
+            {
+                exceptionDto = JsonSerializer.Deserialize<ApiExceptionDto>(exception.Content);
+            }
+            catch (JsonException)
+            {
+                return GetErrorMessage(exception.StatusCode);
+            }
             if (exceptionDto.ErrorCode == 0)
             {
                 return GetErrorMessage(exceptionDto.HttpStatus);

@@ -80,6 +80,13 @@ public partial class App
 			return;
 		}
 
-		await LorvirexApi.LogTabbladAccess(_appState.CurrentPatient.Insz, formattedPath);
+		try
+		{
+			await LorvirexApi.LogTabbladAccess(_appState.CurrentPatient.Insz, formattedPath);
+		}
+		catch (Exception e) when (e is HttpRequestException or Refit.ApiException)
+		{
+			// An access that cannot be logged, as with the backend down, leaves the navigation as it is.
+		}
 	}
 }

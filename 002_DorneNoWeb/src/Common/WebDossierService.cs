@@ -30,8 +30,8 @@ namespace DorneNo.Web.Common
         }
 
         /// <summary>
-        /// Flags are only ever set to true here, never reset, so they stay true for later patients
-        /// or roles in the same AppState.
+        /// Each flag follows the sections of this fetch, so a later patient or role without a
+        /// section no longer shows its page.
         /// </summary>
         private void SetContactGegevensPageZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
         {
@@ -45,30 +45,21 @@ namespace DorneNo.Web.Common
             // Matching is case-insensitive via lowercasing; a null Id in the list would throw.
             var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "contactpersonen");
 
-            if (result != null)
-            {
-                _appstate.ContactpersonenZichtbaar = true;
-            }
+            _appstate.ContactpersonenZichtbaar = result != null;
         }
 
         private void checkContactGegevensLORVIREXZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
         {
             var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "contactgegevens_lorvirex");
 
-            if (result != null)
-            {
-                _appstate.ContactGegevensLORVIREXZichtbaar = true;
-            }
+            _appstate.ContactGegevensLORVIREXZichtbaar = result != null;
         }
 
         private void checkExterneHulpverlenersZichtbaarheid(List<DossierOnderdeel> dossieronderdelen)
         {
             var result = dossieronderdelen.Find(dossier => dossier.Id.ToLower() == "externe_hulpverleners");
 
-            if (result != null)
-            {
-                _appstate.ExterneHulpVerlenersZichtbaar = true;
-            }
+            _appstate.ExterneHulpVerlenersZichtbaar = result != null;
         }
     }
 }

@@ -476,16 +476,15 @@ namespace DorneNo.Web.Pages
 
         /// <summary>
         /// The render counter lives in AppState, so it counts renders across pages for the whole
-        /// session. The app prompt is offered only during the first two renders and only once per
-        /// session after it has been accepted or ruled out.
+        /// session. The app prompt is offered only during the first render once the browser is
+        /// known, and only once per session after it has been accepted or ruled out.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            AppState.TimesRendered++;
-
             if (HasMobileApp && Info != null)
             {
-                if (!AppState.MobileAppBoodschapGetoond && AppState.TimesRendered <= 2)
+                AppState.TimesRendered++;
+                if (!AppState.MobileAppBoodschapGetoond && AppState.TimesRendered <= 1)
                 {
                     // Only Android and iOS devices get the prompt. On any other device the message
                     // is marked as shown at once, so it is never checked again.
@@ -495,8 +494,7 @@ namespace DorneNo.Web.Pages
                            (string)Translator["AppBeschikbaar"], new ConfirmOptions() { OkButtonText = ((string)Translator["JaLabel"]), CancelButtonText = ((string)Translator["NeeLabel"]) }) == true)
                         {
                             // Only a "yes" marks the message as shown. Declining leaves it
-                            // unmarked, so it can be offered again while the render count is still
-                            // two or less.
+                            // unmarked, but the render count keeps it from being offered again.
                             AppState.MobileAppBoodschapGetoond = true;
                             await OpenApp();
                         }

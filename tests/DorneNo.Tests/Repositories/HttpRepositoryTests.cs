@@ -30,6 +30,7 @@ public class HttpRepositoryTests
     [InlineData(HttpStatusCode.Forbidden, "{\"ErrorCode\":402,\"HttpStatus\":403}", "ExclusionFound")]
     [InlineData(HttpStatusCode.Forbidden, "{\"ErrorCode\":0,\"HttpStatus\":400}", "NoConsent")]
     [InlineData(HttpStatusCode.Unauthorized, "{\"ErrorCode\":0,\"HttpStatus\":500}", "AuthorisationError")]
+    [InlineData(HttpStatusCode.NotFound, "<html><body>Not Found</body></html>", "NotFound")]
     public async Task ErrorsBecomeTheMessageOfTheStatusOrOfTheBodysCode(HttpStatusCode status, string body, string message)
     {
         var handler = new FakeApiHandler(_ => body == null ? new HttpResponseMessage(status) : FakeApiHandler.Json(body, status));

@@ -52,17 +52,30 @@ public class DashboardTests : PatientPageTest
             .Any(m => m.ParsedMessage.Contains(AppResources.HomepageTitle) && m.ParsedMessage.Contains("Graag een update")));
     }
 
-    [Fact]
-    public async Task APhoneIsOfferedTheMobileApp()
+    // The browser may tell its device before or after the dossier has loaded.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task APhoneIsOfferedTheMobileApp(bool knownAfterTheDossier)
     {
         Context.Services.GetRequiredService<WebAssemblyHostConfiguration>()["Partner:HasMobileApp"] = "true";
         var agent = typeof(BrowserDetect).GetNestedType("Agent", BindingFlags.NonPublic);
         var module = Context.JSInterop.SetupModule("./_content/PSC.Blazor.Components.BrowserDetect/browserDetect.js");
         var handler = typeof(BunitJSInteropSetupExtensions).GetMethod("Setup", 1, new[] { typeof(BunitJSInterop), typeof(string), typeof(object[]) })
             .MakeGenericMethod(agent).Invoke(null, new object[] { module, "browserInfo", Array.Empty<object>() });
-        handler.GetType().GetMethod("SetResult").Invoke(handler, new[] { Activator.CreateInstance(agent, "Mozilla/5.0 (Linux; Android 14)", 0) });
+        void Tell() => handler.GetType().GetMethod("SetResult").Invoke(handler, new[] { Activator.CreateInstance(agent, "Mozilla/5.0 (Linux; Android 14)", 0) });
+        if (!knownAfterTheDossier)
+        {
+            Tell();
+        }
         await OpenAsync("patient", Jan);
         var page = Render<DashboardPatient>();
+        if (knownAfterTheDossier)
+        {
+            // Rendered again once the dossier is in, the page still waits for the browser.
+            await Until(() => page.FindComponent<DashboardPatient>().RenderCount > 1);
+            Tell();
+        }
 
         page.WaitForAssertion(() => Assert.Contains(AppResources.AppBeschikbaar, page.Markup), Wait);
         await page.FindAll("button").First(b => b.TextContent.Contains(AppResources.JaLabel)).ClickAsync(new());

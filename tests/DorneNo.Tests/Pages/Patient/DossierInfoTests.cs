@@ -100,6 +100,16 @@ public class DossierInfoTests : PatientPageTest
     }
 
     [Fact]
+    public async Task ATabOfAnEarlierRoleIsLeftOutForARoleWithoutItsSection()
+    {
+        await OpenAsync("multirole", Jan, "CARE_TEAM");
+        await OpenAsync("multirole", Jan, "TRUSTEDPERSON");
+        var page = Render<ContactGegevens>();
+
+        Assert.Equal(new[] { "radio-lorvirex", "radio-private" }, page.FindAll("input[type=radio]").Select(r => r.Id));
+    }
+
+    [Fact]
     public async Task ADivisionMissingFromTheKnownDivisionsIsShownWithoutTitle()
     {
         await OpenAsync("patient", Jan);

@@ -28,9 +28,9 @@ public abstract class PatientPageTest : SignInPageTest
     {
     }
 
-    protected async Task<IDorneNoApi> OpenAsync(string userId, string ssin)
+    protected async Task<IDorneNoApi> OpenAsync(string userId, string ssin, string role = null)
     {
-        var api = await SignInAsync(userId);
+        var api = await SignInAsync(userId, role);
         AppState.SetCurrentPatient(await api.GetAlgemeneInfo(ssin));
         await Context.Services.GetRequiredService<IWebDossierService>().FetchDossierOnderdelen(ssin, AppState.CurrentUser.Role);
         return api;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Bunit;
 using DorneNo.Model.Requests;
 using DorneNo.Tests.Support;
@@ -36,5 +37,25 @@ public class AppTests : SignInPageTest
         var tabs = await Tabs();
         Assert.Equal(before + 1, tabs.Count);
         Assert.Equal(tab, tabs[0]);
+    }
+
+    // Signed out, the backend refuses the log call; the refusal stays out of the app.
+    [Fact]
+    public async Task NavigatingGoesOnWhenTheTabAccessCannotBeLogged()
+    {
+        var failures = new List<object>();
+        // The browser shows such a failure in its error bar; bUnit's dispatcher only raises this internal event.
+        typeof(Dispatcher).GetEvent("UnhandledException", BindingFlags.Instance | BindingFlags.NonPublic).AddMethod
+            .Invoke(Context.Renderer.Dispatcher, new object[] { (UnhandledExceptionEventHandler)((_, e) => failures.Add(e.ExceptionObject)) });
+        AppState.SetCurrentPatient(new() { Insz = "71010100157" });
+        Context.ComponentFactories.AddStub(type => type.IsDefined(typeof(RouteAttribute), false));
+        Context.Render<App>();
+
+        Navigation.NavigateTo("geengegevens");
+        Navigation.NavigateTo("allergieen");
+        // The sign-in's calls reach the backend after the refused one.
+        await StandIn.SignInAsync("doctor");
+
+        Assert.Empty(failures);
     }
 }
