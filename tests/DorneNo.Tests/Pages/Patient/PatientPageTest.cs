@@ -8,7 +8,6 @@ using DorneNo.Web.Common;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Http;
 using Radzen.Blazor;
 using Xunit;
 
@@ -39,8 +38,7 @@ public abstract class PatientPageTest : SignInPageTest
     /// <summary>Answers the app's API calls with the fake instead of the stand-in, for a patient of the given Insz.</summary>
     protected FakeApiHandler Fake(Func<HttpRequestMessage, HttpResponseMessage> answer)
     {
-        var fake = new FakeApiHandler(answer);
-        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = fake));
+        var fake = AnswerWith(answer);
         AppState.SetCurrentUser(new() { Role = "PATIENT" });
         AppState.SetCurrentPatient(new() { Insz = Jan });
         return fake;

@@ -9,8 +9,6 @@ using DorneNo.Web.Pages.InfuusTherapie;
 using DorneNo.Web.Pages.WondZorgPage;
 using DorneNo.Web.wwwroot.Resources;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Http;
 using Xunit;
 
 namespace DorneNo.Tests.Pages.Patient2;
@@ -77,10 +75,7 @@ public class ZorgdossierPagesTests : PatientPageTest
     [InlineData("{}", 500)]
     public void WithNoDossiersOrAFailingBackendTheDossierPagesStopLoading(string answer, int status = 200)
     {
-        var backend = new FakeApiHandler(r => r.RequestUri.AbsolutePath.Contains("/zorgdossiers/") ? FakeApiHandler.Json(answer, (HttpStatusCode)status) : FakeApiHandler.Json("[]"));
-        Context.Services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = backend));
-        AppState.SetCurrentUser(new UserConsumer { Role = "PATIENT" });
-        AppState.SetCurrentPatient(new FullPatient { Insz = Jan });
+        Fake(r => r.RequestUri.AbsolutePath.Contains("/zorgdossiers/") ? FakeApiHandler.Json(answer, (HttpStatusCode)status) : FakeApiHandler.Json("[]"));
 
         var wondzorg = Context.Render<WondZorgPage>();
         var infuus = Context.Render<InfuusTherapiePage>();
