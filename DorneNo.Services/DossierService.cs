@@ -26,7 +26,7 @@ public class DossierService : IDossierService
     public Task<List<DossierOnderdeel>> FetchDossierOnderdelen(string insz, string role)
         => _repository.FetchDossierOnderdelen(insz, role).ContentOrThrow();
 
-    public Task<List<DossierOnderdeel>> FetchDossierOnderdelenAdmin() => _repository.FetchDossierOndedelenAdmin().ContentOrThrow();
+    public Task<List<DossierOnderdeel>> FetchDossierOnderdelenAdmin() => _repository.FetchDossierOnderdelenAdmin().ContentOrThrow();
 
     public Task<DossierRechten> AllowAccessToPage(DossierRechten dossierRechten)
         => _repository.AllowAccessToPage(dossierRechten).ContentOrThrow();

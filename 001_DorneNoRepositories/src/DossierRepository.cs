@@ -33,7 +33,7 @@ namespace DorneNo.Repositories
             });
         }
 
-        public Task<Result<List<DossierOnderdeel>>> FetchDossierOndedelenAdmin()
+        public Task<Result<List<DossierOnderdeel>>> FetchDossierOnderdelenAdmin()
         {
             // Admin variant: no patient or role filter is sent.
             return Call(async () =>

@@ -15,7 +15,7 @@ namespace DorneNo.Repositories
         /// <summary>
         /// The admin variant takes no patient or role.
         /// </summary>
-        Task<Result<List<DossierOnderdeel>>> FetchDossierOndedelenAdmin();
+        Task<Result<List<DossierOnderdeel>>> FetchDossierOnderdelenAdmin();
         Task<Result<DossierRechten>> AllowAccessToPage(DossierRechten dossier);
         Task<Result> RemoveAccessToPage(string dossierId);
     }

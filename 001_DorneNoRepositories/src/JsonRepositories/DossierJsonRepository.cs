@@ -14,7 +14,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<Dossier>> FetchDossier(string patientSsin)
         {
-            var dossier = JsonHelper.ReadAsString<Dossier>(JsonFilename);
+            var dossier = JsonHelper.Read<Dossier>(JsonFilename);
             return Task.FromResult(new Result<Dossier>
             {
                 Content = dossier,
@@ -27,7 +27,7 @@ namespace DorneNo.Repositories.JsonRepositories
         /// </summary>
         public Task<Result<List<DossierOnderdeel>>> FetchDossierOnderdelen(string patientSsin, string role)
         {
-            var onderdelen = JsonHelper.ReadAsString<List<DossierOnderdeel>>(DossieronderdelenJsonFilename);
+            var onderdelen = JsonHelper.Read<List<DossierOnderdeel>>(DossieronderdelenJsonFilename);
             return Task.FromResult(new Result<List<DossierOnderdeel>>
             {
                 Content = onderdelen
@@ -37,7 +37,7 @@ namespace DorneNo.Repositories.JsonRepositories
         /// <summary>
         /// The admin and access-page members throw, so any caller reaching them fails at runtime.
         /// </summary>
-        public Task<Result<List<DossierOnderdeel>>> FetchDossierOndedelenAdmin()
+        public Task<Result<List<DossierOnderdeel>>> FetchDossierOnderdelenAdmin()
         {
             throw new System.NotImplementedException();
         }
