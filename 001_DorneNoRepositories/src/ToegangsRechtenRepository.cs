@@ -14,13 +14,13 @@ public class ToegangsRechtenRepository : HttpRepository, IToegangsRechtenReposit
     }
 
     /// <summary>
-    /// Access rights are removed by patient SSIN, not by an id of their own.
+    /// Access rights are removed by their own id.
     /// </summary>
-    public Task<Result> RemoveToegangsRechten(string ssin)
+    public Task<Result> RemoveToegangsRechten(string id)
     {
         return Call(async () =>
         {
-            await _api.DeleteToegangsRechten(ssin);
+            await _api.DeleteToegangsRechten(id);
         });
     }
 

@@ -52,14 +52,11 @@ public class UserRepository : HttpRepository, IUserRepository
         });
     }
 
-    /// <summary>
-    /// The argument, though named role, is passed to the division exchange endpoint.
-    /// </summary>
-    public Task<Result<TokenResponse>> SwitchDivision(string role)
+    public Task<Result<TokenResponse>> SwitchDivision(string division)
     {
         return Call(async () => 
         {
-            return await _api.GetDivisionExchange(role);
+            return await _api.GetDivisionExchange(division);
         });
     }
 

@@ -13,7 +13,7 @@ public class AdresPatientJsonRepository : IAddressesPatientRepository
     private const string JsonFilename = "algemeneinformatie.json";
     public Task<Result<List<AdresPatient>>> FetchAddressesPatient(string patientSsin)
     {
-        var addresses = JsonHelper.ReadAsString<List<AdresPatient>>(JsonFilename);
+        var addresses = JsonHelper.Read<List<AdresPatient>>(JsonFilename);
         // The Result is built directly rather than through Call, so only Content is set.
         return Task.FromResult(new Result<List<AdresPatient>>  {  Content = addresses});
      

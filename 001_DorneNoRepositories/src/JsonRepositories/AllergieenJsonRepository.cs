@@ -14,7 +14,7 @@ public class AllergieenJsonRepository : IAllergieenRepository
     private const string JsonFilename = "allergieen.json";
     public Task<Result<PagedResult<Allergie>>> FetchCurrentAllergies(string patientSsin, PaginatedRequest paginatedRequest)
     {
-        var response = JsonHelper.ReadAsString<PagedResult<Allergie>>(JsonFilename);
+        var response = JsonHelper.Read<PagedResult<Allergie>>(JsonFilename);
         // No request is made, so the paging arguments do not change the result. The Result is
         // built directly with only Content set.
         return Task.FromResult(new Result<PagedResult<Allergie>> {  Content = response});
@@ -22,13 +22,13 @@ public class AllergieenJsonRepository : IAllergieenRepository
 
     public Task<Result<PagedResult<Allergie>>> FetchHistoricalAllergies(string patientSsin, PaginatedRequest paginatedRequest)
     {
-        var response = JsonHelper.ReadAsString<PagedResult<Allergie>>(JsonFilename);
+        var response = JsonHelper.Read<PagedResult<Allergie>>(JsonFilename);
         return Task.FromResult(new Result<PagedResult<Allergie>>  {  Content = response});
     }
 
     public Task<Result<Allergie[]>> FetchRelevantAllergies(string patientSsin, string securityDomain, int limit)
     {
-        var response = JsonHelper.ReadAsString<PagedResult<Allergie>>(JsonFilename).Payload.ToArray();
+        var response = JsonHelper.Read<PagedResult<Allergie>>(JsonFilename).Payload.ToArray();
         return Task.FromResult(new Result<Allergie[]>  {  Content = response});
     }
 }

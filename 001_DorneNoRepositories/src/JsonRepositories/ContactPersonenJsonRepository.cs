@@ -11,7 +11,7 @@ public class ContactPersonenJsonRepository : IContactPersonenRepository
     private const string JsonFilename = "contactpersonen.json";
     public Task<Result<ContactPersonen>> FetchContactPersonen(string patientSsin)
     {
-        var response = JsonHelper.ReadAsString<ContactPersonen>(JsonFilename);
+        var response = JsonHelper.Read<ContactPersonen>(JsonFilename);
         return Task.FromResult(new Result<ContactPersonen>  {  Content = response});
     }
 }

@@ -12,7 +12,7 @@ public class DepartementJsonRepository : IDepartementRepository
     private const string JsonFilename = "contactgegevenswgk.json";
     public Task<Result<DepartementOverview>> FetchDepartementContact(string patientSsin)
     {
-        var rsp = JsonHelper.ReadAsString<DepartementOverview>(JsonFilename);
-        return Task.FromResult(new Result<DepartementOverview>{ Content = rsp});
+        var overview = JsonHelper.Read<DepartementOverview>(JsonFilename);
+        return Task.FromResult(new Result<DepartementOverview>{ Content = overview});
     }
 }

@@ -16,7 +16,7 @@ namespace DorneNo.Repositories.JsonRepositories
         {
             // The same file feeds the paged list and the single download, each read as a different
             // shape.
-            var documenten = JsonHelper.ReadAsString<PagedResult<Verslag>>(JsonFilename);
+            var documenten = JsonHelper.Read<PagedResult<Verslag>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<Verslag>>
             {
                 Content = documenten,
@@ -26,7 +26,7 @@ namespace DorneNo.Repositories.JsonRepositories
         public Task<Result<VerslagBestand>> DownloadDocument(string patientSsin, string verslagId, bool shouldBeGenerated = false)
         {
             // Every report id gets the same content, and shouldBeGenerated is ignored.
-            var documenten = JsonHelper.ReadAsString<VerslagBestand>(JsonFilename);
+            var documenten = JsonHelper.Read<VerslagBestand>(JsonFilename);
             return Task.FromResult(new Result<VerslagBestand>
             {
                 Content = documenten,

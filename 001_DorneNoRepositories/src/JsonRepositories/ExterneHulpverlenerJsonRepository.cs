@@ -11,7 +11,7 @@ namespace DorneNo.Repositories.JsonRepositories
         private const string JsonFilename = "externehulpverleners.json";
         public Task<Result<ExterneHulpverlener>> FetchExterneHulpverleners(string patientSsin)
         {
-            var hulpverleners = JsonHelper.ReadAsString<ExterneHulpverlener>(JsonFilename);
+            var hulpverleners = JsonHelper.Read<ExterneHulpverlener>(JsonFilename);
             return Task.FromResult(new Result<ExterneHulpverlener>
             {
                 Content = hulpverleners,

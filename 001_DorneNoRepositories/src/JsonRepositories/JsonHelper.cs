@@ -10,7 +10,7 @@ namespace DorneNo.Repositories.JsonRepositories
   /// </summary>
   internal static class JsonHelper
   {
-    internal static T ReadAsString<T>(string filename)
+    internal static T Read<T>(string filename)
     {
       string text;
       // The resource name is the fixed namespace prefix plus the file name; a file not embedded

@@ -14,7 +14,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<MedicatieOverview>> FetchMedicatie(string patientSsin)
         {
-            var medicatie = JsonHelper.ReadAsString<MedicatieOverview>(JsonFilename);
+            var medicatie = JsonHelper.Read<MedicatieOverview>(JsonFilename);
             return Task.FromResult(new Result<MedicatieOverview>
             {
                 Content = medicatie

@@ -13,7 +13,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<PagedResult<FullObservatie>>> FetchCurrentObservaties(string patientSsin, string fromDate, string toDate)
         {
-            var observaties = JsonHelper.ReadAsString<PagedResult<FullObservatie>>(JsonFilename);
+            var observaties = JsonHelper.Read<PagedResult<FullObservatie>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<FullObservatie>>
             {
                 Content = observaties

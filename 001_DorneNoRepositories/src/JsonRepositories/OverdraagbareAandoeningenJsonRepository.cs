@@ -14,7 +14,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<PagedResult<Aandoening>>> FetchCurrentTransmittableDiseases(string patientSsin, PaginatedRequest paginatedRequest)
         {
-            var aandoeningen = JsonHelper.ReadAsString<PagedResult<Aandoening>>(JsonFilename);
+            var aandoeningen = JsonHelper.Read<PagedResult<Aandoening>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<Aandoening>>
             {
                 Content = aandoeningen
@@ -26,7 +26,7 @@ namespace DorneNo.Repositories.JsonRepositories
         /// </summary>
         public Task<Result<PagedResult<Aandoening>>> FetchHistoricalTransmittableDiseases(string patientSsin, PaginatedRequest paginatedRequest)
         {
-            var aandoeningen = JsonHelper.ReadAsString<PagedResult<Aandoening>>(JsonFilename);
+            var aandoeningen = JsonHelper.Read<PagedResult<Aandoening>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<Aandoening>>
             {
                 Content = aandoeningen

@@ -15,7 +15,7 @@ namespace DorneNo.Repositories.JsonRepositories
             string bronnen)
         {
             // The same bundled measurements come back whatever filters are passed.
-            var parameters = JsonHelper.ReadAsString<ParametersResult>(JsonFilename);
+            var parameters = JsonHelper.Read<ParametersResult>(JsonFilename);
             return Task.FromResult(new Result<ParametersResult>
             {
                 Content = parameters

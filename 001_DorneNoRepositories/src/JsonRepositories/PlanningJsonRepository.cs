@@ -13,7 +13,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<FullIngeplandeZorgWeekOverview>> FetchPlanning(string patientSsin, DateTime startOfWeek)
         {
-            var planning = JsonHelper.ReadAsString<FullIngeplandeZorgWeekOverview>(JsonFilename);
+            var planning = JsonHelper.Read<FullIngeplandeZorgWeekOverview>(JsonFilename);
             return Task.FromResult(new Result<FullIngeplandeZorgWeekOverview>
             {
                 Content = planning,

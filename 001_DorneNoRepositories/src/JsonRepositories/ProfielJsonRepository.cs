@@ -13,7 +13,7 @@ namespace DorneNo.Repositories.JsonRepositories
         private const string JsonFilename = "profiel.json";
         public Task<Result<PagedResult<FullProfiel>>> FetchKatzAndWeckx(string patientSsin, PaginatedRequest paginatedRequest)
         {
-            var profielen = JsonHelper.ReadAsString<PagedResult<FullProfiel>>(JsonFilename);
+            var profielen = JsonHelper.Read<PagedResult<FullProfiel>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<FullProfiel>>
             {
                 Content = profielen

@@ -15,10 +15,10 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<PagedResult<FullStatus>>> FetchStatussen(string patientSsin, PaginatedRequest paginatedRequest)
         {
-            var allergieen = JsonHelper.ReadAsString<PagedResult<FullStatus>>(JsonFilename);
+            var statussen = JsonHelper.Read<PagedResult<FullStatus>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<FullStatus>>
             {
-                Content = allergieen
+                Content = statussen
             });
         }
     }

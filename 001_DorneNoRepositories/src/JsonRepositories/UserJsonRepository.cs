@@ -25,7 +25,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<UserConsumer>> FetchUserConsumer()
         {
-            var user = JsonHelper.ReadAsString<UserConsumer>(JsonFilename);
+            var user = JsonHelper.Read<UserConsumer>(JsonFilename);
             return Task.FromResult(new Result<UserConsumer>
             {
                 Content = user
@@ -42,10 +42,10 @@ namespace DorneNo.Repositories.JsonRepositories
         /// </summary>
         public Task<Result<FullPatient>> FetchPatientInfo(string patientSsin)
         {
-            var user = JsonHelper.ReadAsString<FullPatient>(JsonPatientFilename);
+            var patient = JsonHelper.Read<FullPatient>(JsonPatientFilename);
             return Task.FromResult(new Result<FullPatient>
             {
-                Content = user
+                Content = patient
             });
         }
 
@@ -54,10 +54,10 @@ namespace DorneNo.Repositories.JsonRepositories
         /// </summary>
         public Task<Result<PatientSsin>> GetPatientSsin(string patientId)
         {
-            var user = JsonHelper.ReadAsString<PatientSsin>(JsonPatientSsinFilename);
+            var ssin = JsonHelper.Read<PatientSsin>(JsonPatientSsinFilename);
             return Task.FromResult(new Result<PatientSsin>
             {
-                Content = user,
+                Content = ssin,
             });
         }
     }

@@ -16,7 +16,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<PagedResult<FullZorg>>> FetchCurrentZorgen(string patientSsin, PaginatedRequest pagedRequest)
         {
-            var zorgen = JsonHelper.ReadAsString<PagedResult<FullZorg>>(JsonFilename);
+            var zorgen = JsonHelper.Read<PagedResult<FullZorg>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<FullZorg>>
             {
                 Content = zorgen,
@@ -25,7 +25,7 @@ namespace DorneNo.Repositories.JsonRepositories
 
         public Task<Result<PagedResult<FullZorg>>> FetchZorgHistoriek(string patientSsin, PaginatedRequest pagedRequest)
         {
-            var zorgen = JsonHelper.ReadAsString<PagedResult<FullZorg>>(JsonFilename);
+            var zorgen = JsonHelper.Read<PagedResult<FullZorg>>(JsonFilename);
             return Task.FromResult(new Result<PagedResult<FullZorg>>
             {
                 Content = zorgen,
@@ -48,7 +48,7 @@ namespace DorneNo.Repositories.JsonRepositories
         /// </summary>
         public Task<Result<FullZorgdossier>> FetchWondzorgDossier(string patientSsin, TypeZorgDossier typeZorgDossier, string dossierId)
         {
-            var response = JsonHelper.ReadAsString<FullZorgdossier>("wondzorg.json");
+            var response = JsonHelper.Read<FullZorgdossier>("wondzorg.json");
             return Task.FromResult(new Result<FullZorgdossier>
             {
                 Content = response
