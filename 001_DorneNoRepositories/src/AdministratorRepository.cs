@@ -24,8 +24,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var models = await _api.GetAdministrators(paginatedRequest);
-                return models;
+                return await _api.GetAdministrators(paginatedRequest);
             });
         }
 

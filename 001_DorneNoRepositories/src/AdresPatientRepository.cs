@@ -22,8 +22,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var model = await _api.GetAdresPatient(patientSsin);
-                return model;
+                return await _api.GetAdresPatient(patientSsin);
             });
         }
     }

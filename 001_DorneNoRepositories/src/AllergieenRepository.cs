@@ -21,8 +21,7 @@ namespace DorneNo.Repositories
             {
                 // This status literal is the only difference from the historical fetch; it goes to
                 // the API unchanged.
-                var models = await _api.GetAllergieen(patientSsin, "ACTUEEL", paginatedRequest);
-                return models;
+                return await _api.GetAllergieen(patientSsin, "ACTUEEL", paginatedRequest);
             });
         }
 
@@ -30,8 +29,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var models = await _api.GetAllergieen(patientSsin, "HISTORIEK", paginatedRequest);
-                return models;
+                return await _api.GetAllergieen(patientSsin, "HISTORIEK", paginatedRequest);
             });
         }
 
@@ -42,8 +40,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var models = await _api.GetRelevantAllergies(patientSsin, securityDomain, limit);
-                return models;
+                return await _api.GetRelevantAllergies(patientSsin, securityDomain, limit);
             });
         }
     }

@@ -65,8 +65,7 @@ namespace DorneNo.Repositories
                 default:
                     return Call(async () =>
                     {
-                        var models = await _api.GetAuditLogs(parameters, paginatedRequest);
-                        return models;
+                        return await _api.GetAuditLogs(parameters, paginatedRequest);
                     });
             }
         }

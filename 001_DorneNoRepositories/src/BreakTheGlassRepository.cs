@@ -38,8 +38,7 @@ namespace DorneNo.Repositories
 
             return Call(async () =>
             {
-                var consumerBreakTheGlassDetails = await _api.GetBreakTheGlass(parameters, request);
-                return consumerBreakTheGlassDetails;
+                return await _api.GetBreakTheGlass(parameters, request);
             });
         }
 

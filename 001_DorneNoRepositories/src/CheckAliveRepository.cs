@@ -22,8 +22,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var model = await _api.GetCheckAlive(division);
-                return model;
+                return await _api.GetCheckAlive(division);
             });
         }
     }

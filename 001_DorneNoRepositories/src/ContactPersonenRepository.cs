@@ -19,8 +19,7 @@ namespace DorneNo.Repositories
             // found" Result.
             return Call(async () =>
             {
-                var model = await _api.GetContactpersonen(patientSsin);
-                return model;
+                return await _api.GetContactpersonen(patientSsin);
             });
         }
     }

@@ -19,8 +19,7 @@ namespace DorneNo.Repositories
             // Result.
             return Call(async () =>
             {
-                var model = await _api.GetDepartementContact(patientSsin);
-                return model;
+                return await _api.GetDepartementContact(patientSsin);
             });
         }
     }

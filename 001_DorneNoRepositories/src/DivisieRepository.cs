@@ -19,8 +19,7 @@ namespace DorneNo.Repositories
             // No filter or paging: the list comes back as the API returns it, wrapped in a Result.
             return Call(async () =>
             {
-                var model = await _api.GetDivisions();
-                return model;
+                return await _api.GetDivisions();
             });
         }
     }

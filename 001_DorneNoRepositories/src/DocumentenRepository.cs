@@ -21,8 +21,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var models = await _api.GetVerslag(patientSsin, paginatedRequest);
-                return models;
+                return await _api.GetVerslag(patientSsin, paginatedRequest);
             });
         }
 

@@ -18,8 +18,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var model = await _api.GetDossier(patientSsin);
-                return model;
+                return await _api.GetDossier(patientSsin);
             });
         }
 
@@ -28,8 +27,7 @@ namespace DorneNo.Repositories
             // role is passed to the API unchanged alongside the patient.
             return Call(async () =>
             {
-                var models = await _api.GetDossieronderdelen(patientSsin, role);
-                return models;
+                return await _api.GetDossieronderdelen(patientSsin, role);
             });
         }
 
@@ -38,8 +36,7 @@ namespace DorneNo.Repositories
             // Admin variant: no patient or role filter is sent.
             return Call(async () =>
             {
-                var models = await _api.GetAllDossierOnderdelenAdmin();
-                return models;
+                return await _api.GetAllDossierOnderdelenAdmin();
             });
         }
 
@@ -48,8 +45,7 @@ namespace DorneNo.Repositories
             // Returns the DossierRechten the API sends back, not the one passed in.
             return Call(async () =>
             {
-                var model = await _api.AllowAccessToPage(dossier);
-                return model;
+                return await _api.AllowAccessToPage(dossier);
             });
         }
 

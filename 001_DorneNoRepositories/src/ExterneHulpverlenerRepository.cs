@@ -21,8 +21,7 @@ namespace DorneNo.Repositories
             // Retries only connection failures; API error replies map straight to an error code.
             return Call(async () =>
             {
-                var model = await _api.GetExterneHulpverlener(patientSsin);
-                return model;
+                return await _api.GetExterneHulpverlener(patientSsin);
             });
         }
     }

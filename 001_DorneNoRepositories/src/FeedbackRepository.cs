@@ -43,8 +43,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var model = await _api.FindFeedbackToegelatenRol(ssin);
-                return model;
+                return await _api.FindFeedbackToegelatenRol(ssin);
             });
         }
 
@@ -66,8 +65,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var models = await _api.GetCreateFeedback(ssin, pagedRequest);
-                return models;
+                return await _api.GetCreateFeedback(ssin, pagedRequest);
             });
         }
     }

@@ -24,8 +24,7 @@ namespace DorneNo.Repositories
             var result = new Result<T>();
             try
             {
-                T content = await action();
-                result.Content = content;
+                result.Content = await action();
                 return result;
             }
             catch (HttpRequestException)
@@ -54,13 +53,9 @@ namespace DorneNo.Repositories
                 // Retries only HttpRequestException, three times after the first try, waiting 2, 4
                 // then 8 seconds (2^attempt), about 14 seconds before giving up. ApiException is
                 // never retried.
-                T content = await Policy.Handle<HttpRequestException>()
-                                        .WaitAndRetryAsync(3, attempt => TimeSpan.FromSeconds(Math.Pow(2, attempt)),
-                                                           (exception, span) =>
-                                                           {
-                                                           })
+                result.Content = await Policy.Handle<HttpRequestException>()
+                                        .WaitAndRetryAsync(3, attempt => TimeSpan.FromSeconds(Math.Pow(2, attempt)))
                                         .ExecuteAsync(action);
-                result.Content = content;
                 return result;
             }
             catch (HttpRequestException)
@@ -89,10 +84,7 @@ namespace DorneNo.Repositories
             try
             {
                 await Policy.Handle<HttpRequestException>()
-                            .WaitAndRetryAsync(3, attempt => TimeSpan.FromSeconds(Math.Pow(2, attempt)),
-                                               (exception, span) =>
-                                               {
-                                               })
+                            .WaitAndRetryAsync(3, attempt => TimeSpan.FromSeconds(Math.Pow(2, attempt)))
                             .ExecuteAsync(action);
                 return result;
             }

@@ -17,8 +17,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                var model = await _api.GetMedicatie(patientSsin);
-                return model;
+                return await _api.GetMedicatie(patientSsin);
             });
         }
 
@@ -28,8 +27,7 @@ namespace DorneNo.Repositories
             // same retry and error mapping.
             return Call(async () =>
             {
-                var model = await _api.GetMedicatieSchemaPdf(patientSsin);
-                return model;
+                return await _api.GetMedicatieSchemaPdf(patientSsin);
             });
         }
     }

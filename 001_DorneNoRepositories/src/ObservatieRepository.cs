@@ -20,8 +20,7 @@ namespace DorneNo.Repositories
             // filters, no date formatting happens here.
             return Call(async () =>
             {
-                var observaties = await _api.GetObservaties(patientSsin, fromDate, toDate);
-                return observaties;
+                return await _api.GetObservaties(patientSsin, fromDate, toDate);
             });
         }
     }
