@@ -1,5 +1,4 @@
 using DorneNo.Model;
-using DorneNo.Model.Requests;
 using Refit;
 using System.Collections.Generic;
 using System.Threading.Tasks;

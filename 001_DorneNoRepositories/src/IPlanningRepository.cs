@@ -1,5 +1,4 @@
 using DorneNo.Model;
-using Refit;
 using System;
 using System.Threading.Tasks;
 

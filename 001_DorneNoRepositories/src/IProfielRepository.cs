@@ -1,7 +1,6 @@
 using DorneNo.Model;
 using DorneNo.Model.Common;
 using DorneNo.Model.Requests;
-using Refit;
 using System.Threading.Tasks;
 
 namespace DorneNo.Repositories

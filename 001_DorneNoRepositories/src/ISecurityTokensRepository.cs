@@ -1,7 +1,6 @@
 using DorneNo.Model;
 using DorneNo.Model.Common;
 using DorneNo.Model.Requests;
-using Refit;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

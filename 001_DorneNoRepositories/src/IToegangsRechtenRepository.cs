@@ -1,5 +1,4 @@
 using DorneNo.Model;
-using Refit;
 using System.Threading.Tasks;
 
 namespace DorneNo.Repositories

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using DorneNo.Model;
-using Refit;
 
 namespace DorneNo.Repositories.JsonRepositories
 {
@@ -8,7 +7,7 @@ namespace DorneNo.Repositories.JsonRepositories
     /// The medication overview comes from the bundled file for any patient; the PDF schedule
     /// throws.
     /// </summary>
-    public class MedicatieJsonRepository : HttpRepository, IMedicatieRepository
+    public class MedicatieJsonRepository : IMedicatieRepository
     {
         private const string JsonFilename = "medicatie.json";
 

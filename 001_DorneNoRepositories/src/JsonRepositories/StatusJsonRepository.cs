@@ -9,7 +9,7 @@ namespace DorneNo.Repositories.JsonRepositories
     /// Statuses are read from the allergy sample file, so its layout must match the status paged
     /// result.
     /// </summary>
-    public class StatusJsonRepository : HttpRepository, IStatusRepository
+    public class StatusJsonRepository : IStatusRepository
     {
         private const string JsonFilename = "allergieen.json";
 
