@@ -65,7 +65,7 @@ namespace DorneNo.Repositories
         {
             return Call(async () =>
             {
-                return await _api.GetCreateFeedback(ssin, pagedRequest);
+                return await _api.GetFeedbackMessages(ssin, pagedRequest);
             });
         }
     }

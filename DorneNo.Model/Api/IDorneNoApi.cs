@@ -164,7 +164,7 @@ namespace DorneNo.Model.Api
         Task UpdateFeedbackToegelatenMetRol(string ssin, [Body] FeedbackToegelatenRol toegelatenRol);
 
         [Get("/patients/{ssin}/feedback")]
-        Task<PagedResult<Message>> GetCreateFeedback(string ssin, [Query] PaginatedRequest pagedRequest);
+        Task<PagedResult<Message>> GetFeedbackMessages(string ssin, [Query] PaginatedRequest pagedRequest);
 
         // Access rights of contacts
         [Delete("/toegangsrechten/{id}")]

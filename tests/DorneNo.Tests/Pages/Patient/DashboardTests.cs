@@ -48,7 +48,7 @@ public class DashboardTests : PatientPageTest
         page.Find("#fab-feedback #feedback").Change("Graag een update");
         await page.Find("#fab-feedback form").SubmitAsync();
 
-        await Until(async () => (await api.GetCreateFeedback(Jan, new PaginatedRequest())).Payload
+        await Until(async () => (await api.GetFeedbackMessages(Jan, new PaginatedRequest())).Payload
             .Any(m => m.ParsedMessage.Contains(AppResources.HomepageTitle) && m.ParsedMessage.Contains("Graag een update")));
     }
 

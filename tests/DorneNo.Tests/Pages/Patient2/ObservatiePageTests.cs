@@ -79,5 +79,5 @@ public class ObservatiePageTests : PatientPageTest
     }
 
     private static async Task<List<string>> Messages(IDorneNoApi api)
-        => (await api.GetCreateFeedback(Jan, new PaginatedRequest())).Payload.Select(m => m.ParsedMessage).ToList();
+        => (await api.GetFeedbackMessages(Jan, new PaginatedRequest())).Payload.Select(m => m.ParsedMessage).ToList();
 }
