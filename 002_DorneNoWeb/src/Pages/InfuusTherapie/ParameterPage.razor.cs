@@ -32,7 +32,7 @@ namespace DorneNo.Web.Pages.InfuusTherapie
             {
                 foreach (var parameter in Parameters)
                 {
-                    __builder.OpenComponent<Shared.graphandtablecomponent.SwitchGraphTable>(5);
+                    __builder.OpenComponent<SwitchGraphTable>(5);
                     __builder.AddAttribute(6, "ParameterValue", parameter);
                     __builder.CloseComponent();
                 }

@@ -8,7 +8,7 @@ using Microsoft.JSInterop;
 using Microsoft.Extensions.Localization;
 using DorneNo.Web.wwwroot.Resources;
 
-namespace DorneNo.Web.Shared.graphandtablecomponent
+namespace DorneNo.Web.Shared.GraphAndTableComponent
 {
     /// <summary>
     /// Renders one div and, after every render, sends the parameter series to the JavaScript
@@ -27,7 +27,7 @@ namespace DorneNo.Web.Shared.graphandtablecomponent
         }
 
         [Parameter]
-        public GraphAndTableComponent.ParameterGraphModel ParameterValue { get; set; }
+        public ParameterGraphModel ParameterValue { get; set; }
 
         protected override async Task OnAfterRenderAsync(bool firstrender)
         {

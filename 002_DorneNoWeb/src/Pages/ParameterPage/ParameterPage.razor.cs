@@ -15,7 +15,6 @@ using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.Shared;
 using DorneNo.Web.Shared.GraphAndTableComponent;
-using DorneNo.Web.Shared.graphandtablecomponent;
 using DorneNo.Web.Shared.LoadingIndicator;
 using DorneNo.Web.wwwroot.Resources;
 
