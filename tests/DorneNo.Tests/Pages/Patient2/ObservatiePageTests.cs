@@ -19,7 +19,7 @@ public class ObservatiePageTests : PatientPageTest
     {
         // The attachment limits as the app is configured.
         var settings = new ConfigurationBuilder()
-            .AddJsonFile(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../002_DorneNoWeb/src/wwwroot/appsettings.json"))).Build();
+            .AddJsonFile(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../DorneNo.Web/wwwroot/appsettings.json"))).Build();
         var configuration = Context.Services.GetRequiredService<WebAssemblyHostConfiguration>();
         configuration["MaxFileSize"] = settings["MaxFileSize"];
         configuration["MaxFileSizeBuffer"] = settings["MaxFileSizeBuffer"];
