@@ -8,8 +8,8 @@ public interface IAdministratorService
 {
     Task<PagedResult<Administrator>> FetchAdministrator();
     Task<PagedResult<Administrator>> LoadMore(int count, string ids);
-    Task<Result> AddAministrator(AddAdministratorModel administrator);
-    Task<bool> RemoveAministrator(string adminId);
+    Task<Result> AddAdministrator(AddAdministratorModel administrator);
+    Task<bool> RemoveAdministrator(string adminId);
 }
 
 public class AdministratorService : IAdministratorService
@@ -29,7 +29,7 @@ public class AdministratorService : IAdministratorService
     /// <summary>
     /// Returns the Result itself: the form reads HasError.
     /// </summary>
-    public Task<Result> AddAministrator(AddAdministratorModel administrator) => _repository.AddAdministrator(administrator);
+    public Task<Result> AddAdministrator(AddAdministratorModel administrator) => _repository.AddAdministrator(administrator);
 
-    public Task<bool> RemoveAministrator(string adminId) => _repository.RemoveAdministrator(adminId).Succeeded();
+    public Task<bool> RemoveAdministrator(string adminId) => _repository.RemoveAdministrator(adminId).Succeeded();
 }

@@ -29,7 +29,7 @@ namespace DorneNo.Web.Pages
 		private NavigationManager? _navigationManager { get; set; }
 
 		[Inject]
-		private IAddressesPatientService? _adressPatientService { get; set; }
+		private IAddressesPatientService? _addressesPatientService { get; set; }
 
 		[Inject]
 		private IStringLocalizer<AppResources>? _translator { get; set; }
@@ -58,7 +58,7 @@ namespace DorneNo.Web.Pages
 			try
 			{
 				IsBusy = true;
-				adresses = await _adressPatientService.FetchAddressesPatient(_appState.CurrentPatient.Insz);
+				adresses = await _addressesPatientService.FetchAddressesPatient(_appState.CurrentPatient.Insz);
 			}
 			catch (ServiceException)
 			{

@@ -67,7 +67,7 @@ public class ContactGegevens : ComponentBase
             builder.CloseElement();
             builder.OpenElement(7, "label");
             builder.AddAttribute(8, "for", "radio-lorvirex");
-            builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ConstructContacts)));
+            builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConstructContactsLORVIREX));
             builder.AddContent(10, ContactgegevensLabel);
             builder.CloseElement();
         }
@@ -80,11 +80,11 @@ public class ContactGegevens : ComponentBase
             builder.AddAttribute(14, "name", "contact-pagina");
             // Checked only when the department tab is hidden, which makes it the first visible
             // tab. This follows the same priority as LoadFirstTab.
-            builder.AddAttribute(15, "checked", CheckContactGegevensLORVIREX());
+            builder.AddAttribute(15, "checked", CheckContactpersonen());
             builder.CloseElement();
             builder.OpenElement(16, "label");
             builder.AddAttribute(17, "for", "radio-private");
-            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ConstructContactsLORVIREX)));
+            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConstructContactpersonen));
             builder.AddContent(19, translator["ContactPersonenLabel"].Value);
             builder.CloseElement();
         }
@@ -101,7 +101,7 @@ public class ContactGegevens : ComponentBase
             builder.CloseElement();
             builder.OpenElement(25, "label");
             builder.AddAttribute(26, "for", "radio-external");
-            builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ConstructExternalContacts)));
+            builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConstructExternalContacts));
             builder.AddContent(28, translator["ExterneHulpVerlenersLabel"].Value);
             builder.CloseElement();
         }
@@ -125,7 +125,7 @@ public class ContactGegevens : ComponentBase
                     // for a loop body in a render tree.
                     listBuilder.OpenComponent<ContactGegevensCard>(34);
                     listBuilder.AddAttribute(35, "contacts", division);
-                    listBuilder.AddAttribute(36, "onToegangsRechtenChanged", EventCallback.Factory.Create(this, new Action(ToegangsRechtedUpdated)));
+                    listBuilder.AddAttribute(36, "onToegangsRechtenChanged", EventCallback.Factory.Create(this, ToegangsRechtenUpdated));
                     listBuilder.CloseComponent();
                 }
             }
@@ -168,12 +168,12 @@ public class ContactGegevens : ComponentBase
     /// After access rights change, the contact-person cache is refetched first. The contact-person
     /// tab, which holds the changed card, is then rebuilt unless another tab was clicked meanwhile.
     /// </summary>
-    public async void ToegangsRechtedUpdated()
+    public async void ToegangsRechtenUpdated()
     {
         var build = _tabBuilds;
         await LoadContactpersonen();
         if (build == _tabBuilds)
-            await ConstructContactsLORVIREX();
+            await ConstructContactpersonen();
     }
 
     /// <summary>
@@ -183,9 +183,9 @@ public class ContactGegevens : ComponentBase
     private async void LoadFirstTab()
     {
         if (AppState.ContactGegevensLORVIREXZichtbaar)
-            await ConstructContacts();
-        else if (AppState.ContactpersonenZichtbaar)
             await ConstructContactsLORVIREX();
+        else if (AppState.ContactpersonenZichtbaar)
+            await ConstructContactpersonen();
         else if(AppState.ExterneHulpVerlenersZichtbaar)
             await ConstructExternalContacts();
         else
@@ -277,7 +277,7 @@ public class ContactGegevens : ComponentBase
         StateHasChanged();
     }
 
-    private async Task ConstructContactsLORVIREX()
+    private async Task ConstructContactpersonen()
     {
         var build = ++_tabBuilds;
         Contacts.Clear();
@@ -314,7 +314,7 @@ public class ContactGegevens : ComponentBase
                 IsTrustedPerson = x.Toegangsrecht != null,
                 IsTrustedPersonOrig = x.Toegangsrecht != null,
                 Insz = x.Insz,
-                ToegansgrechtId = x.Toegangsrecht?.Id
+                ToegangsrechtId = x.Toegangsrecht?.Id
             }).ToList()));
         }
 
@@ -336,7 +336,7 @@ public class ContactGegevens : ComponentBase
                     IsTrustedPerson = x.Toegangsrecht != null,
                     IsTrustedPersonOrig = x.Toegangsrecht != null,
                     Insz = x.Insz,
-                    ToegansgrechtId = x.Toegangsrecht?.Id
+                    ToegangsrechtId = x.Toegangsrecht?.Id
                 }).ToList()));
             }
         }
@@ -344,7 +344,7 @@ public class ContactGegevens : ComponentBase
         StateHasChanged();
     }
 
-    private async Task ConstructContacts()
+    private async Task ConstructContactsLORVIREX()
     {
         var build = ++_tabBuilds;
         Contacts.Clear();
@@ -385,7 +385,7 @@ public class ContactGegevens : ComponentBase
         return !AppState.ContactGegevensLORVIREXZichtbaar && !AppState.ContactpersonenZichtbaar;
     }
 
-    private bool CheckContactGegevensLORVIREX()
+    private bool CheckContactpersonen()
     {
         return !AppState.ContactGegevensLORVIREXZichtbaar;
     }

@@ -54,7 +54,7 @@ public class ObservatiePage : ComponentBase
     private NavigationManager NavigationManager { get; set; }
 
     [Inject]
-    private IObservatieService ObservartieService { get; set; }
+    private IObservatieService ObservatieService { get; set; }
 
     private List<FullObservatie> Observaties { get; set; }
 
@@ -315,7 +315,7 @@ public class ObservatiePage : ComponentBase
                     break;
             }
 
-            var result = await ObservartieService.FetchObservaties(AppState.CurrentPatient.Insz, fromDate, null);
+            var result = await ObservatieService.FetchObservaties(AppState.CurrentPatient.Insz, fromDate, null);
 
             // Patients receive only observations flagged visible for them. Staff receive all of
             // them.

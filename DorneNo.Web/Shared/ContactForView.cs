@@ -8,13 +8,13 @@ namespace DorneNo.Web.Shared
         public ContactPerDivisionForView(string title, List<ContactForView> contacts, string subTitle = null)
         {
             Title = title;
-            ContactForviews = contacts;
+            ContactForViews = contacts;
             SubTitle = subTitle;
         }
 
         public string Title { get; }
         public string SubTitle { get; }
-        public List<ContactForView> ContactForviews { get; }
+        public List<ContactForView> ContactForViews { get; }
     }
 
     public class ContactForView
@@ -30,6 +30,6 @@ namespace DorneNo.Web.Shared
         public bool ManageAccessRights { get; set; }
         public bool IsTrustedPerson { get; set; }
         public bool IsTrustedPersonOrig { get; set; }
-        public string ToegansgrechtId { get; set; }
+        public string ToegangsrechtId { get; set; }
     }
 }

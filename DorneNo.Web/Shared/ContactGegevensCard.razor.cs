@@ -90,7 +90,7 @@ namespace DorneNo.Web.Shared
             builder.AddAttribute(17, Scope);
             // The null-forgiving operator only silences the compiler; a null contacts object or
             // list throws here during rendering.
-            foreach (var item in contacts?.ContactForviews!)
+            foreach (var item in contacts?.ContactForViews!)
             {
                 // Looked up on every pass although the values do not depend on the contact.
                 string callLabel = translator["BelLabel"];
@@ -248,7 +248,7 @@ namespace DorneNo.Web.Shared
                 {
                     // Revocation is keyed on the access-right id, while granting below builds a
                     // new record from patient and contact national numbers.
-                    apiResult = await _toegangsRechtenService.RemoveToegangsRecht(contact.ToegansgrechtId);
+                    apiResult = await _toegangsRechtenService.RemoveToegangsRecht(contact.ToegangsrechtId);
                 }
             }
             else

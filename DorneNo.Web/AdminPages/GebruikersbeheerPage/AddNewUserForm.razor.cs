@@ -55,7 +55,7 @@ public class AddNewUserForm : ComponentBase
         builder.AddAttribute(10, "Model", UserForm);
         // The callback runs only once DataAnnotationsValidator finds no errors, so SubmitForm
         // never sees a form that failed its annotations.
-        builder.AddAttribute(11, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(SubmitForm)));
+        builder.AddAttribute(11, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, SubmitForm));
         builder.AddAttribute(12, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
         {
             // Without this validator the data annotations on NewUserForm are not checked, and the
@@ -200,7 +200,7 @@ public class AddNewUserForm : ComponentBase
             Roles = UserForm.Gebruikersrollen.Where(x => x.IsSelected).Select(x => x.Role).ToList()
         };
 
-        Result result = await AdministratorService.AddAministrator(admin);
+        Result result = await AdministratorService.AddAdministrator(admin);
         if (!result.HasError)
         {
             toastService.ShowSuccess(translator["GebruikerToegevoegdMessage"]);

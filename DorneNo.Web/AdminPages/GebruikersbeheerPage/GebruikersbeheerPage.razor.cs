@@ -215,7 +215,7 @@ public class GebruikersbeheerPage : ComponentBase
        // the full name.
        if(await JsRuntime.InvokeAsync<bool>("confirm", string.Format(translator["AdminVerwijderenCheckLabel"], admin.FullName)))
         {
-           if (await AdministratorService.RemoveAministrator(admin.Id))
+           if (await AdministratorService.RemoveAdministrator(admin.Id))
            {
                // Removed only from the local list, and only after the service reports success.
                Administrators.Remove(admin);

@@ -231,7 +231,7 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
                 builder.AddAttribute(88, "Model", _organisatieform);
                 // SubmitForm runs only after the DataAnnotationsValidator inside the form reports
                 // the model as valid.
-                builder.AddAttribute(89, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(SubmitForm)));
+                builder.AddAttribute(89, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, SubmitForm));
                 builder.AddAttribute(90, "id", "edit");
                 builder.AddAttribute(91, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
                 {
@@ -377,7 +377,7 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
 
             // The permission is read once at initialisation. A later change to the user or
             // division is not picked up until the page initialises again.
-            IsUserAllowedToEditAndAdd = CanUserAddHospitals();
+            IsUserAllowedToEditAndAdd = CanUserAddOrganisaties();
 
             await LoadData();
         }
@@ -410,7 +410,7 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
         /// DIVISIONADMIN. No matching entry or null roles gives false, through the null-conditional
         /// chain compared with true.
         /// </summary>
-        private bool CanUserAddHospitals()
+        private bool CanUserAddOrganisaties()
         {
             return AppState.CurrentAdminUser.AccessRights.FirstOrDefault(x => x.Division == AppState.CurrentDivision.Name)?.Roles?.Any(t => t == AdminRoles.DIVISIONADMIN) == true;
         }
@@ -469,11 +469,11 @@ namespace DorneNo.Web.AdminPages.OrganisatiePage
                 // base-36 string. For a division named "X", the id is "X-" followed by the random
                 // part. When editing, an empty string is sent, and toSubmit carries the existing
                 // Id.
-                var Id = string.IsNullOrEmpty(_organisatieform.Id) ? AppState.CurrentDivision.Name + "-" + RandomBase36IdGenerator.CreateRandomId() : "";
+                var externalId = string.IsNullOrEmpty(_organisatieform.Id) ? AppState.CurrentDivision.Name + "-" + RandomBase36IdGenerator.CreateRandomId() : "";
 
                 // The returned organisation is used only to find out where to put the row. The
                 // list stores toSubmit itself, not the returned object.
-                var organisatie = await OrganisatieService.AddOrEditToegelatenOrganisatie(toSubmit, Id);
+                var organisatie = await OrganisatieService.AddOrEditToegelatenOrganisatie(toSubmit, externalId);
 
                 // If the returned Id is already in the list, the row is replaced at the same index
                 // so its position stays put. Otherwise it is added at the end.

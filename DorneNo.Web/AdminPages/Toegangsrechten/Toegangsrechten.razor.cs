@@ -196,10 +196,10 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             builder.AddAttribute(3, "type", "checkbox");
             // The checkbox reflects the loaded rights, not pending edits. Pending state lives only
             // in the browser's checkbox.
-            builder.AddAttribute(4, "checked", IsPageAccessableForUser(pagina, role));
+            builder.AddAttribute(4, "checked", IsPageAccessibleForUser(pagina, role));
             // Passes the access state before the click. A later true means "had access" and
             // becomes a removal when saved.
-            builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, () => AccessToPageChanged(pagina, IsPageAccessableForUser(pagina, role), role)));
+            builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, () => AccessToPageChanged(pagina, IsPageAccessibleForUser(pagina, role), role)));
             builder.AddAttribute(6, ScopeAttribute);
             builder.CloseElement();
             builder.CloseElement();
@@ -235,9 +235,9 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             }
         }
 
-        private bool IsPageAccessableForUser(DossierOnderdeel dossier, string Role)
+        private bool IsPageAccessibleForUser(DossierOnderdeel dossier, string role)
         {
-            return dossier.DossierRechten.Any(x => x.RolId == Role);
+            return dossier.DossierRechten.Any(x => x.RolId == role);
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
         /// </summary>
         private void AccessToPageChanged(DossierOnderdeel dossier, bool changedTo, string changedForRole)
         {
-            Tuple<DossierOnderdeel, string, bool> TupleToRemoveOrAdd = new Tuple<DossierOnderdeel, string, bool>(dossier, changedForRole, changedTo);
+            Tuple<DossierOnderdeel, string, bool> tupleToRemoveOrAdd = new Tuple<DossierOnderdeel, string, bool>(dossier, changedForRole, changedTo);
 
             foreach (Tuple<DossierOnderdeel, string, bool> tuple in ChangedDossiers)
             {
@@ -258,7 +258,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
                     return;
                 }
             }
-            ChangedDossiers.Add(TupleToRemoveOrAdd);
+            ChangedDossiers.Add(tupleToRemoveOrAdd);
         }
 
         private async Task UpdateAccessRights()
@@ -295,8 +295,8 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
         {
             // Throws ArgumentException when the loaded rights hold no entry for this role. Nothing
             // here catches it.
-            string DossierrechtenId = FindIdOfDossierAndRole(dossier, role);
-            var resultaat = await DossierService.RemoveAccessToPage(DossierrechtenId);
+            string dossierrechtenId = FindIdOfDossierAndRole(dossier, role);
+            var resultaat = await DossierService.RemoveAccessToPage(dossierrechtenId);
             // A false result only shows a toast, and the loop continues with the next change.
             if (!resultaat)
             {

@@ -62,7 +62,7 @@ public class StartPage : ComponentBase
 
         builder.OpenComponent<PSC.Blazor.Components.BrowserDetect.BrowserDetect>(3);
         builder.AddAttribute(4, "BrowserInfo", Info);
-        builder.AddAttribute(5, "BrowserInfoChanged", EventCallback.Factory.Create<BrowserInfo>(this, new Action<BrowserInfo>(value => Info = value)));
+        builder.AddAttribute(5, "BrowserInfoChanged", EventCallback.Factory.Create<BrowserInfo>(this, value => Info = value));
         builder.CloseComponent();
 
         if (Info == null)

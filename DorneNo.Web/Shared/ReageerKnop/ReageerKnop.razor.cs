@@ -17,7 +17,7 @@ public partial class ReageerKnop : ComponentBase
     [Inject] private IJSRuntime JsRuntime { get; set; }
     [Inject] private IToastService toastService { get; set; }
     [Inject] private IStringLocalizer<AppResources> translator { get; set; }
-    [Inject] private AppState Appstate { get; set; }
+    [Inject] private AppState AppState { get; set; }
     [Inject] private NavigationManager NavigationManager { get; set; }
     [Inject] private IFeedbackService FeedbackService { get; set; }
     [Inject] private IConfiguration Configuration { get; set; }
@@ -32,14 +32,11 @@ public partial class ReageerKnop : ComponentBase
 
     private async Task SubmitForm()
     {
-        var email = _feedback.GebruikersEmail;
-        var typedFeedback = _feedback.FeedbackInhoud;
-        
         var feedback = new Feedback
         {
-            GebruikersEmail = email,
-            FeedbackInhoud = typedFeedback,
-            Tab = Appstate.CurrentPageTitle,
+            GebruikersEmail = _feedback.GebruikersEmail,
+            FeedbackInhoud = _feedback.FeedbackInhoud,
+            Tab = AppState.CurrentPageTitle,
             Type = "FeedbackDTO",
             EntiteitId = EntityId
         };
@@ -54,7 +51,7 @@ public partial class ReageerKnop : ComponentBase
 
         // Only the returned flag picks the toast; both branches first scroll to the "main" anchor
         // so the notice is in view.
-        var succes = await FeedbackService.SendFeedback(Appstate.CurrentPatient.Insz, feedback);
+        var succes = await FeedbackService.SendFeedback(AppState.CurrentPatient.Insz, feedback);
 
         if (succes)
         {
@@ -71,14 +68,14 @@ public partial class ReageerKnop : ComponentBase
 
     async Task OnFileSelection(InputFileChangeEventArgs e)
     {
-        var imgFile = e.File;
-        byte[] buffers = new byte[imgFile.Size];
+        var file = e.File;
+        byte[] buffer = new byte[file.Size];
         try
         {
             // OpenReadStream throws when the file exceeds the MaxFileSizeBuffer limit. Both config
             // values must parse as numbers or this handler throws.
-            await using var stream = imgFile.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"]));
-            await stream.ReadExactlyAsync(buffers);
+            await using var stream = file.OpenReadStream(long.Parse(Configuration["MaxFileSizeBuffer"]));
+            await stream.ReadExactlyAsync(buffer);
         }
         catch (IOException)
         {
@@ -88,7 +85,7 @@ public partial class ReageerKnop : ComponentBase
             return;
         }
 
-        _feedback.BestandNaam = imgFile.Name;
-        _feedback.BestandData = buffers;
+        _feedback.BestandNaam = file.Name;
+        _feedback.BestandData = buffer;
     }
 }
