@@ -41,13 +41,13 @@ public class Index : ComponentBase
 
     public string ErrorMessage { get; set; }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (!string.IsNullOrWhiteSpace(ErrorMessage))
         {
-            __builder.OpenElement(0, "h3");
-            __builder.AddContent(1, ErrorMessage);
-            __builder.CloseElement();
+            builder.OpenElement(0, "h3");
+            builder.AddContent(1, ErrorMessage);
+            builder.CloseElement();
         }
     }
 

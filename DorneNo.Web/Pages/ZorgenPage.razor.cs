@@ -8,6 +8,8 @@ using DorneNo.Model;
 using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
+using DorneNo.Web.Shared;
+using DorneNo.Web.Shared.LoadingIndicator;
 using DorneNo.Web.wwwroot.Resources;
 
 namespace DorneNo.Web.Pages;
@@ -53,103 +55,101 @@ public class ZorgenPage : ComponentBase
     /// </summary>
     private string GeenPeriodeZorgenLabel = "GeenHuidigeZorgenLabel";
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "section");
-        __builder.AddAttribute(1, "class", "tabpanel");
-        __builder.OpenElement(2, "input");
-        __builder.AddAttribute(3, "name", "filter");
-        __builder.AddAttribute(4, "type", "radio");
-        __builder.AddAttribute(5, "value", "");
-        __builder.AddAttribute(6, "id", "filter-huidig");
-        __builder.AddAttribute(7, "checked");
-        __builder.AddAttribute(8, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, new System.Func<System.Threading.Tasks.Task>(SwitchToCurrentCare)));
-        __builder.CloseElement();
-        __builder.AddMarkupContent(9, "\r\n    ");
-        __builder.OpenElement(10, "label");
-        __builder.AddAttribute(11, "for", "filter-huidig");
-        __builder.AddContent(12, translator["HuidigeZorgenLabel"]);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(13, "\r\n    ");
-        __builder.OpenElement(14, "input");
-        __builder.AddAttribute(15, "name", "filter");
-        __builder.AddAttribute(16, "type", "radio");
-        __builder.AddAttribute(17, "value", "");
-        __builder.AddAttribute(18, "id", "filter-historisch");
-        __builder.AddAttribute(19, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, new System.Func<System.Threading.Tasks.Task>(SwitchToHistoricCare)));
-        __builder.CloseElement();
-        __builder.AddMarkupContent(20, "\r\n    ");
-        __builder.OpenElement(21, "label");
-        __builder.AddAttribute(22, "for", "filter-historisch");
-        __builder.AddContent(23, translator["HistorischeZorgenLabel"]);
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(24, "\r\n\r\n");
-        __builder.OpenComponent<DorneNo.Web.Shared.LoadingIndicator.Loading>(25);
-        __builder.AddAttribute(26, "IsLoading", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(IsBusy));
-        __builder.AddAttribute(27, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
+        builder.OpenElement(0, "section");
+        builder.AddAttribute(1, "class", "tabpanel");
+        builder.OpenElement(2, "input");
+        builder.AddAttribute(3, "name", "filter");
+        builder.AddAttribute(4, "type", "radio");
+        builder.AddAttribute(5, "value", "");
+        builder.AddAttribute(6, "id", "filter-huidig");
+        builder.AddAttribute(7, "checked");
+        builder.AddAttribute(8, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, SwitchToCurrentCare));
+        builder.CloseElement();
+        builder.AddMarkupContent(9, "\r\n    ");
+        builder.OpenElement(10, "label");
+        builder.AddAttribute(11, "for", "filter-huidig");
+        builder.AddContent(12, translator["HuidigeZorgenLabel"]);
+        builder.CloseElement();
+        builder.AddMarkupContent(13, "\r\n    ");
+        builder.OpenElement(14, "input");
+        builder.AddAttribute(15, "name", "filter");
+        builder.AddAttribute(16, "type", "radio");
+        builder.AddAttribute(17, "value", "");
+        builder.AddAttribute(18, "id", "filter-historisch");
+        builder.AddAttribute(19, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, SwitchToHistoricCare));
+        builder.CloseElement();
+        builder.AddMarkupContent(20, "\r\n    ");
+        builder.OpenElement(21, "label");
+        builder.AddAttribute(22, "for", "filter-historisch");
+        builder.AddContent(23, translator["HistorischeZorgenLabel"]);
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(24, "\r\n\r\n");
+        builder.OpenComponent<Loading>(25);
+        builder.AddAttribute(26, "IsLoading", IsBusy);
+        builder.AddAttribute(27, "ChildContent", (RenderFragment)(content =>
+        {
             // While Zorgen is null, before the first successful load, nothing is drawn inside the
             // loading indicator.
             if (Zorgen != null)
             {
                 if (Zorgen.Count == 0)
                 {
-                    __builder2.OpenElement(28, "ul");
-                    __builder2.OpenElement(29, "li");
-                    __builder2.AddAttribute(30, "class", "zorg-card wgkcard");
-                    __builder2.OpenElement(31, "header");
-                    __builder2.OpenElement(32, "h4");
-                    __builder2.AddAttribute(33, "id", "onderwerplabel");
-                    __builder2.AddAttribute(34, "class", "text-info font-weight-bold m-0");
-                    __builder2.AddContent(35, translator["GeenZorgenLabel"]);
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
-                    __builder2.AddMarkupContent(36, "\r\n                    ");
-                    __builder2.OpenElement(37, "div");
-                    __builder2.AddAttribute(38, "class", "info");
-                    __builder2.OpenElement(39, "span");
-                    __builder2.AddAttribute(40, "aria-labelledby", "onderwerplabel infolabel");
+                    content.OpenElement(28, "ul");
+                    content.OpenElement(29, "li");
+                    content.AddAttribute(30, "class", "zorg-card wgkcard");
+                    content.OpenElement(31, "header");
+                    content.OpenElement(32, "h4");
+                    content.AddAttribute(33, "id", "onderwerplabel");
+                    content.AddAttribute(34, "class", "text-info font-weight-bold m-0");
+                    content.AddContent(35, translator["GeenZorgenLabel"]);
+                    content.CloseElement();
+                    content.CloseElement();
+                    content.AddMarkupContent(36, "\r\n                    ");
+                    content.OpenElement(37, "div");
+                    content.AddAttribute(38, "class", "info");
+                    content.OpenElement(39, "span");
+                    content.AddAttribute(40, "aria-labelledby", "onderwerplabel infolabel");
                     // Shows the empty-state text for the active tab, chosen through
                     // GeenPeriodeZorgenLabel.
-                    __builder2.AddContent(41, translator[GeenPeriodeZorgenLabel]);
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
+                    content.AddContent(41, translator[GeenPeriodeZorgenLabel]);
+                    content.CloseElement();
+                    content.CloseElement();
+                    content.CloseElement();
+                    content.CloseElement();
                 }
                 else
                 {
-                    __builder2.OpenComponent<Sve.Blazor.InfiniteScroll.Components.InfiniteScroll>(42);
-                    __builder2.AddAttribute(43, "ObserverTargetId", "observerTarget");
-                    __builder2.AddAttribute(44, "ObservableTargetReached", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, (System.Func<bool, System.Threading.Tasks.Task>)delegate (bool e)
+                    content.OpenComponent<Sve.Blazor.InfiniteScroll.Components.InfiniteScroll>(42);
+                    content.AddAttribute(43, "ObserverTargetId", "observerTarget");
+                    content.AddAttribute(44, "ObservableTargetReached", EventCallback.Factory.Create<bool>(this, _ => LoadMoreItems()));
+                    content.AddAttribute(45, "ChildContent", (RenderFragment)(list =>
                     {
-                        return LoadMoreItems();
-                    })));
-                    __builder2.AddAttribute(45, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)delegate (Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3)
-                    {
-                        __builder3.OpenElement(46, "ul");
-                        __builder3.AddAttribute(47, "class", "p-0");
+                        list.OpenElement(46, "ul");
+                        list.AddAttribute(47, "class", "p-0");
                         foreach (var item in Zorgen)
                         {
-                            __builder3.OpenComponent<DorneNo.Web.Shared.ZorgCard>(48);
-                            __builder3.AddAttribute(49, "zorg", item);
-                            __builder3.CloseComponent();
+                            list.OpenComponent<ZorgCard>(48);
+                            list.AddAttribute(49, "zorg", item);
+                            list.CloseComponent();
                         }
-                        __builder3.CloseElement();
+                        list.CloseElement();
                         // This empty paragraph is the element the infinite-scroll observer watches
                         // through ObserverTargetId. When it scrolls into view, the next page is
                         // loaded.
-                        __builder3.AddMarkupContent(50, "\r\n                <p id=\"observerTarget\"></p>");
-                    });
-                    __builder2.CloseComponent();
+                        list.AddMarkupContent(50, "\r\n                <p id=\"observerTarget\"></p>");
+                    }));
+                    content.CloseComponent();
                 }
             }
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(51, "\r\n\r\n");
-        __builder.OpenComponent<DorneNo.Web.Shared.FloatingActionButton>(52);
-        __builder.AddAttribute(53, "CurrentPageTitle", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(translator["UitZorgMenu"]));
-        __builder.CloseComponent();
+        builder.CloseComponent();
+        builder.AddMarkupContent(51, "\r\n\r\n");
+        builder.OpenComponent<FloatingActionButton>(52);
+        builder.AddAttribute(53, "CurrentPageTitle", translator["UitZorgMenu"].Value);
+        builder.CloseComponent();
     }
 
     /// <summary>

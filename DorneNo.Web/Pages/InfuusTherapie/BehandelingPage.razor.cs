@@ -35,183 +35,183 @@ namespace DorneNo.Web.Pages.InfuusTherapie
         [Inject]
         AppState AppState { get; set; }
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "section");
-            __builder.AddAttribute(1, "class", "behandeling");
-            __builder.AddAttribute(2, "b-htwm1rcu4o");
+            builder.OpenElement(0, "section");
+            builder.AddAttribute(1, "class", "behandeling");
+            builder.AddAttribute(2, "b-htwm1rcu4o");
 
             // allergies
-            __builder.OpenElement(3, "section");
-            __builder.AddAttribute(4, "b-htwm1rcu4o");
-            __builder.OpenElement(5, "header");
-            __builder.AddAttribute(6, "b-htwm1rcu4o");
-            __builder.OpenElement(7, "h4");
-            __builder.AddAttribute(8, "b-htwm1rcu4o");
-            __builder.AddContent(9, translator["InfoAllergienLabel"].Value);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(3, "section");
+            builder.AddAttribute(4, "b-htwm1rcu4o");
+            builder.OpenElement(5, "header");
+            builder.AddAttribute(6, "b-htwm1rcu4o");
+            builder.OpenElement(7, "h4");
+            builder.AddAttribute(8, "b-htwm1rcu4o");
+            builder.AddContent(9, translator["InfoAllergienLabel"].Value);
+            builder.CloseElement();
+            builder.CloseElement();
             if (RelevantAllergies != null && RelevantAllergies.Count > 0)
             {
-                __builder.OpenElement(10, "ul");
-                __builder.AddAttribute(11, "b-htwm1rcu4o");
+                builder.OpenElement(10, "ul");
+                builder.AddAttribute(11, "b-htwm1rcu4o");
                 foreach (var allergie in RelevantAllergies)
                 {
-                    __builder.OpenElement(12, "li");
-                    __builder.AddAttribute(13, "b-htwm1rcu4o");
-                    __builder.OpenElement(14, "strong");
-                    __builder.AddAttribute(15, "b-htwm1rcu4o");
-                    __builder.AddContent(16, allergie.Titel);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(17, "<br b-htwm1rcu4o>\r\n                        ");
-                    __builder.OpenElement(18, "span");
-                    __builder.AddAttribute(19, "b-htwm1rcu4o");
-                    __builder.AddMarkupContent(20, "&#x2587 ");
-                    __builder.AddContent(21, allergie.Info);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(22, "<br b-htwm1rcu4o>\r\n                        ");
-                    __builder.OpenElement(23, "span");
-                    __builder.AddAttribute(24, "b-htwm1rcu4o");
-                    __builder.AddMarkupContent(25, "&#x2587 ");
-                    __builder.AddContent(26, allergie.Bron);
-                    __builder.CloseElement();
-                    __builder.CloseElement();
+                    builder.OpenElement(12, "li");
+                    builder.AddAttribute(13, "b-htwm1rcu4o");
+                    builder.OpenElement(14, "strong");
+                    builder.AddAttribute(15, "b-htwm1rcu4o");
+                    builder.AddContent(16, allergie.Titel);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(17, "<br b-htwm1rcu4o>\r\n                        ");
+                    builder.OpenElement(18, "span");
+                    builder.AddAttribute(19, "b-htwm1rcu4o");
+                    builder.AddMarkupContent(20, "&#x2587 ");
+                    builder.AddContent(21, allergie.Info);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(22, "<br b-htwm1rcu4o>\r\n                        ");
+                    builder.OpenElement(23, "span");
+                    builder.AddAttribute(24, "b-htwm1rcu4o");
+                    builder.AddMarkupContent(25, "&#x2587 ");
+                    builder.AddContent(26, allergie.Bron);
+                    builder.CloseElement();
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
+                builder.CloseElement();
             }
             else
             {
-                __builder.AddContent(27, translator["GeenAllergieIntolerantieLabel"].Value);
+                builder.AddContent(27, translator["GeenAllergieIntolerantieLabel"].Value);
             }
-            __builder.CloseElement();
+            builder.CloseElement();
 
-            __builder.AddMarkupContent(28, "\r\n    \r\n    ");
+            builder.AddMarkupContent(28, "\r\n    \r\n    ");
 
             // nutrition
-            __builder.OpenElement(29, "section");
-            __builder.AddAttribute(30, "b-htwm1rcu4o");
-            __builder.OpenElement(31, "header");
-            __builder.AddAttribute(32, "b-htwm1rcu4o");
-            __builder.OpenElement(33, "h4");
-            __builder.AddAttribute(34, "b-htwm1rcu4o");
-            __builder.AddContent(35, translator["VoedingsInfoLabel"].Value);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(29, "section");
+            builder.AddAttribute(30, "b-htwm1rcu4o");
+            builder.OpenElement(31, "header");
+            builder.AddAttribute(32, "b-htwm1rcu4o");
+            builder.OpenElement(33, "h4");
+            builder.AddAttribute(34, "b-htwm1rcu4o");
+            builder.AddContent(35, translator["VoedingsInfoLabel"].Value);
+            builder.CloseElement();
+            builder.CloseElement();
             if (VoedingsInfos != null && VoedingsInfos.Count > 0)
             {
-                __builder.OpenElement(36, "ul");
-                __builder.AddAttribute(37, "b-htwm1rcu4o");
+                builder.OpenElement(36, "ul");
+                builder.AddAttribute(37, "b-htwm1rcu4o");
                 foreach (var voedingsInfo in VoedingsInfos)
                 {
-                    __builder.OpenElement(38, "li");
-                    __builder.AddAttribute(39, "b-htwm1rcu4o");
-                    __builder.AddContent(40, voedingsInfo.Beschrijving);
-                    __builder.CloseElement();
+                    builder.OpenElement(38, "li");
+                    builder.AddAttribute(39, "b-htwm1rcu4o");
+                    builder.AddContent(40, voedingsInfo.Beschrijving);
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
+                builder.CloseElement();
             }
             else
             {
-                __builder.AddContent(41, translator["GeenVoedingsinfoLabel"].Value);
+                builder.AddContent(41, translator["GeenVoedingsinfoLabel"].Value);
             }
-            __builder.CloseElement();
+            builder.CloseElement();
 
-            __builder.AddMarkupContent(42, "\r\n\r\n    \r\n    ");
+            builder.AddMarkupContent(42, "\r\n\r\n    \r\n    ");
 
             // hydration
-            __builder.OpenElement(43, "section");
-            __builder.AddAttribute(44, "b-htwm1rcu4o");
-            __builder.OpenElement(45, "header");
-            __builder.AddAttribute(46, "b-htwm1rcu4o");
-            __builder.OpenElement(47, "h4");
-            __builder.AddAttribute(48, "b-htwm1rcu4o");
-            __builder.AddContent(49, translator["HydratatietoestandLabel"].Value);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(43, "section");
+            builder.AddAttribute(44, "b-htwm1rcu4o");
+            builder.OpenElement(45, "header");
+            builder.AddAttribute(46, "b-htwm1rcu4o");
+            builder.OpenElement(47, "h4");
+            builder.AddAttribute(48, "b-htwm1rcu4o");
+            builder.AddContent(49, translator["HydratatietoestandLabel"].Value);
+            builder.CloseElement();
+            builder.CloseElement();
             if (HydratatieToestanden != null && HydratatieToestanden.Count > 0)
             {
-                __builder.OpenElement(50, "ul");
-                __builder.AddAttribute(51, "b-htwm1rcu4o");
+                builder.OpenElement(50, "ul");
+                builder.AddAttribute(51, "b-htwm1rcu4o");
                 foreach (var hydratatieToestand in HydratatieToestanden)
                 {
-                    __builder.OpenElement(52, "li");
-                    __builder.AddAttribute(53, "b-htwm1rcu4o");
-                    __builder.AddContent(54, hydratatieToestand.Beschrijving);
-                    __builder.CloseElement();
+                    builder.OpenElement(52, "li");
+                    builder.AddAttribute(53, "b-htwm1rcu4o");
+                    builder.AddContent(54, hydratatieToestand.Beschrijving);
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
+                builder.CloseElement();
             }
             else
             {
-                __builder.AddContent(55, translator["GeenHydratatietoestandLabel"].Value);
+                builder.AddContent(55, translator["GeenHydratatietoestandLabel"].Value);
             }
-            __builder.CloseElement();
+            builder.CloseElement();
 
             // observations, newest first
             if (FullObservaties != null && FullObservaties.Any())
             {
-                __builder.OpenElement(56, "section");
-                __builder.AddAttribute(57, "b-htwm1rcu4o");
-                __builder.OpenElement(58, "header");
-                __builder.AddAttribute(59, "b-htwm1rcu4o");
-                __builder.OpenElement(60, "h4");
-                __builder.AddAttribute(61, "b-htwm1rcu4o");
-                __builder.AddContent(62, translator["ObservatiesLabel"].Value);
-                __builder.CloseElement();
-                __builder.CloseElement();
-                __builder.AddMarkupContent(63, "\r\n            ");
-                __builder.OpenElement(64, "ul");
-                __builder.AddAttribute(65, "b-htwm1rcu4o");
+                builder.OpenElement(56, "section");
+                builder.AddAttribute(57, "b-htwm1rcu4o");
+                builder.OpenElement(58, "header");
+                builder.AddAttribute(59, "b-htwm1rcu4o");
+                builder.OpenElement(60, "h4");
+                builder.AddAttribute(61, "b-htwm1rcu4o");
+                builder.AddContent(62, translator["ObservatiesLabel"].Value);
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(63, "\r\n            ");
+                builder.OpenElement(64, "ul");
+                builder.AddAttribute(65, "b-htwm1rcu4o");
                 foreach (var observatie in FullObservaties.OrderByDescending(c => c.ParsedDate))
                 {
-                    __builder.OpenElement(66, "li");
-                    __builder.AddAttribute(67, "b-htwm1rcu4o");
-                    __builder.AddContent(68, observatie.Datum);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(69, "\r\n                    ");
-                    __builder.OpenElement(70, "p");
-                    __builder.AddAttribute(71, "b-htwm1rcu4o");
-                    __builder.AddContent(72, observatie.Omschrijving);
+                    builder.OpenElement(66, "li");
+                    builder.AddAttribute(67, "b-htwm1rcu4o");
+                    builder.AddContent(68, observatie.Datum);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(69, "\r\n                    ");
+                    builder.OpenElement(70, "p");
+                    builder.AddAttribute(71, "b-htwm1rcu4o");
+                    builder.AddContent(72, observatie.Omschrijving);
                     if (!string.IsNullOrWhiteSpace(observatie.Omschrijving2))
                     {
-                        __builder.AddMarkupContent(73, "<br b-htwm1rcu4o>");
-                        __builder.AddContent(74, observatie.Omschrijving2);
+                        builder.AddMarkupContent(73, "<br b-htwm1rcu4o>");
+                        builder.AddContent(74, observatie.Omschrijving2);
                     }
-                    __builder.CloseElement();
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.CloseElement();
+                builder.CloseElement();
             }
 
             // care instructions timeline
             if (FullZorgInstructies != null && FullZorgInstructies.Any())
             {
-                __builder.OpenComponent<Shared.Timeline.Timeline>(75);
-                __builder.AddAttribute(76, "ChildContent", (RenderFragment)(__builder2 =>
+                builder.OpenComponent<Shared.Timeline.Timeline>(75);
+                builder.AddAttribute(76, "ChildContent", (RenderFragment)(items =>
                 {
                     foreach (var zorgInstructie in FullZorgInstructies)
                     {
-                        __builder2.OpenComponent<Shared.Timeline.TimelineItem>(77);
-                        __builder2.AddAttribute(78, "Jaar", zorgInstructie.DatumBegin.ToString("yyyy", CultureInfo.InvariantCulture));
-                        __builder2.AddAttribute(79, "Datum", zorgInstructie.DatumBegin.ToString("dd/MM", CultureInfo.InvariantCulture));
-                        __builder2.AddAttribute(80, "Header", (RenderFragment)(__builder3 =>
+                        items.OpenComponent<Shared.Timeline.TimelineItem>(77);
+                        items.AddAttribute(78, "Jaar", zorgInstructie.DatumBegin.ToString("yyyy", CultureInfo.InvariantCulture));
+                        items.AddAttribute(79, "Datum", zorgInstructie.DatumBegin.ToString("dd/MM", CultureInfo.InvariantCulture));
+                        items.AddAttribute(80, "Header", (RenderFragment)(content =>
                         {
-                            __builder3.AddContent(81, translator["BehandelplanDetailsLabel"].Value);
+                            content.AddContent(81, translator["BehandelplanDetailsLabel"].Value);
                         }));
-                        __builder2.AddAttribute(82, "ChildContent", (RenderFragment)(__builder3 =>
+                        items.AddAttribute(82, "ChildContent", (RenderFragment)(content =>
                         {
-                            __builder3.OpenElement(83, "p");
-                            __builder3.AddAttribute(84, "b-htwm1rcu4o");
-                            __builder3.AddContent(85, zorgInstructie.Beschrijving);
-                            __builder3.CloseElement();
+                            content.OpenElement(83, "p");
+                            content.AddAttribute(84, "b-htwm1rcu4o");
+                            content.AddContent(85, zorgInstructie.Beschrijving);
+                            content.CloseElement();
                         }));
-                        __builder2.CloseComponent();
+                        items.CloseComponent();
                     }
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
 
-            __builder.CloseElement();
+            builder.CloseElement();
         }
     }
 }

@@ -18,34 +18,34 @@ namespace DorneNo.Web.Pages.InfuusTherapie
         IStringLocalizer<AppResources> translator { get; set; }
         List<ParameterGraphModel> Parameters { get; set; } = new List<ParameterGraphModel>();
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "section");
-            __builder.AddAttribute(1, "class", "parameters");
+            builder.OpenElement(0, "section");
+            builder.AddAttribute(1, "class", "parameters");
 
-            __builder.OpenElement(2, "header");
-            __builder.AddAttribute(3, "class", "screen-reader-only");
-            __builder.AddContent(4, translator["ParametersTabLabel"].Value);
-            __builder.CloseElement();
+            builder.OpenElement(2, "header");
+            builder.AddAttribute(3, "class", "screen-reader-only");
+            builder.AddContent(4, translator["ParametersTabLabel"].Value);
+            builder.CloseElement();
 
             if (Parameters.Any())
             {
                 foreach (var parameter in Parameters)
                 {
-                    __builder.OpenComponent<SwitchGraphTable>(5);
-                    __builder.AddAttribute(6, "ParameterValue", parameter);
-                    __builder.CloseComponent();
+                    builder.OpenComponent<SwitchGraphTable>(5);
+                    builder.AddAttribute(6, "ParameterValue", parameter);
+                    builder.CloseComponent();
                 }
             }
             else
             {
-                __builder.OpenElement(7, "p");
-                __builder.AddAttribute(8, "class", "wgkcard");
-                __builder.AddContent(9, translator["GeenParametersLabel"].Value);
-                __builder.CloseElement();
+                builder.OpenElement(7, "p");
+                builder.AddAttribute(8, "class", "wgkcard");
+                builder.AddContent(9, translator["GeenParametersLabel"].Value);
+                builder.CloseElement();
             }
 
-            __builder.CloseElement();
+            builder.CloseElement();
         }
 
         protected override void OnInitialized()
