@@ -117,17 +117,13 @@ namespace DorneNo.Web.Common
                 var dossier = dossiers.First(c => c.Id.ToLower() == Routing.WondzorgPageKey);
                 // Wound care routes under the care-record path with a "/main" suffix, so
                 // AddSubmenuItems must use this full Id as parentId.
-                var mh = new HomeMenuItem { Id = $"{Routing.ZorgDossierPageKey}/{Routing.WondzorgPageKey}/main", Title = AppResources.WondzorgMenu, IsEnabled = dossier.DataAvailable };
-
-                MenuItems.Add(mh);
+                MenuItems.Add(new HomeMenuItem { Id = $"{Routing.ZorgDossierPageKey}/{Routing.WondzorgPageKey}/main", Title = AppResources.WondzorgMenu, IsEnabled = dossier.DataAvailable });
             }
 
             if (dossiers.Any(c => c.Id.ToLower() == Routing.InfuustherapiePageKey))
             {
                 var dossier = dossiers.First(c => c.Id.ToLower() == Routing.InfuustherapiePageKey);
-                var mh = new HomeMenuItem { Id = $"{Routing.ZorgDossierPageKey}/{Routing.InfuustherapiePageKey}", Title = AppResources.InfuustherapieMenu, IsEnabled = dossier.DataAvailable };
-
-                MenuItems.Add(mh);
+                MenuItems.Add(new HomeMenuItem { Id = $"{Routing.ZorgDossierPageKey}/{Routing.InfuustherapiePageKey}", Title = AppResources.InfuustherapieMenu, IsEnabled = dossier.DataAvailable });
             }
 
             // "profiel_arts" shares the patient-profile page with "profiel_patient".

@@ -34,7 +34,7 @@ namespace DorneNo.Web.Pages
 		[Inject]
 		private IStringLocalizer<AppResources>? _translator { get; set; }
 
-		private List<AdresPatient>? adresses;
+		private List<AdresPatient>? addresses;
 
 		public bool IsBusy { get; set; } = true;
 
@@ -58,7 +58,7 @@ namespace DorneNo.Web.Pages
 			try
 			{
 				IsBusy = true;
-				adresses = await _addressesPatientService.FetchAddressesPatient(_appState.CurrentPatient.Insz);
+				addresses = await _addressesPatientService.FetchAddressesPatient(_appState.CurrentPatient.Insz);
 			}
 			catch (ServiceException)
 			{
@@ -68,7 +68,7 @@ namespace DorneNo.Web.Pages
 			finally
 			{
 				// Runs after failures too, so the page leaves the loading state; on a
-				// ServiceException adresses stays null and the markup renders an empty address
+				// ServiceException addresses stays null and the markup renders an empty address
 				// block.
 				IsBusy = false;
 			}

@@ -74,11 +74,11 @@ namespace DorneNo.Web.Pages
                     // The cache and the displayed list are separate copies, so later AddRange
                     // calls from scrolling never grow the cache. The cache keeps only this first
                     // page.
-                    (_currentAllergieCache, _currentAllergieHasMore) = (new System.Collections.Generic.List<Model.Allergie>(ret.Payload), ret.HasMore);
+                    (_currentAllergieCache, _currentAllergieHasMore) = (new List<Model.Allergie>(ret.Payload), ret.HasMore);
                 }
                 else
                 {
-                    (_historyAllergieCache, _historyAllergieHasMore) = (new System.Collections.Generic.List<Model.Allergie>(ret.Payload), ret.HasMore);
+                    (_historyAllergieCache, _historyAllergieHasMore) = (new List<Model.Allergie>(ret.Payload), ret.HasMore);
                 }
 
                 // A filter switched away from meanwhile keeps the page in its cache only.
@@ -89,9 +89,9 @@ namespace DorneNo.Web.Pages
                 _hasMoreItemsAllergieen = ret.HasMore;
                 // The new list replaces the displayed one instead of appending, so a reload never
                 // duplicates cards.
-                Allergieen = new System.Collections.Generic.List<Model.Allergie>(ret.Payload);
+                Allergieen = new List<Model.Allergie>(ret.Payload);
             }
-            catch (ServiceException ex)
+            catch (ServiceException)
             {
                 toastService.ShowError(translator["ErGingIetsMisOphalenDataError"]);
             }
@@ -113,11 +113,11 @@ namespace DorneNo.Web.Pages
 
                 if (onlyCurrent)
                 {
-                    (_currentAandoeningCache, _currentAandoeningHasMore) = (new System.Collections.Generic.List<Model.Aandoening>(ret.Payload), ret.HasMore);
+                    (_currentAandoeningCache, _currentAandoeningHasMore) = (new List<Model.Aandoening>(ret.Payload), ret.HasMore);
                 }
                 else
                 {
-                    (_historyAandoeningCache, _historyAandoeningHasMore) = (new System.Collections.Generic.List<Model.Aandoening>(ret.Payload), ret.HasMore);
+                    (_historyAandoeningCache, _historyAandoeningHasMore) = (new List<Model.Aandoening>(ret.Payload), ret.HasMore);
                 }
 
                 if (onlyCurrent != OnlyCurrentData)
@@ -127,10 +127,10 @@ namespace DorneNo.Web.Pages
                 _hasMoreItemsAandoeningen = ret.HasMore;
                 // Same rule as for allergies: the displayed list is a copy, separate from the
                 // cache.
-                Aandoeningen = new System.Collections.Generic.List<Model.Aandoening>(ret.Payload);
+                Aandoeningen = new List<Model.Aandoening>(ret.Payload);
 
             }
-            catch (ServiceException ex)
+            catch (ServiceException)
             {
                 toastService.ShowError(translator["ErGingIetsMisOphalenDataError"]);
             }
@@ -190,7 +190,7 @@ namespace DorneNo.Web.Pages
                 // page.
                 Allergieen.AddRange(ret.Payload);
             }
-            catch (ServiceException ex)
+            catch (ServiceException)
             {
                 toastService.ShowError(translator["ErGingIetsMisOphalenDataError"]);
             }
@@ -220,7 +220,7 @@ namespace DorneNo.Web.Pages
                 _hasMoreItemsAandoeningen = ret.HasMore;
                 Aandoeningen.AddRange(ret.Payload);
             }
-            catch (ServiceException ex)
+            catch (ServiceException)
             {
                 toastService.ShowError(translator["ErGingIetsMisOphalenDataError"]);
             }
@@ -233,7 +233,7 @@ namespace DorneNo.Web.Pages
             Allergieen.Clear();
             Aandoeningen.Clear();
 
-            // Must be set before LoadData runs, since that method reads it to choose which set to
+            // Must be set before the loaders run, since they read it to choose which set to
             // fetch and which cache to fill.
             OnlyCurrentData = false;
             // An empty cache counts as not loaded, so a filter whose result was empty is fetched

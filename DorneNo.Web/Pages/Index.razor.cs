@@ -59,11 +59,11 @@ public class Index : ComponentBase
 			_navigationManager.NavigateTo("/login",true);
 			return;
 		}
-		var uriBuilder = _navigationManager.ToAbsoluteUri(_navigationManager.Uri);
-		var queryParameters = QueryHelpers.ParseQuery(uriBuilder.Query);
+		var uri = _navigationManager.ToAbsoluteUri(_navigationManager.Uri);
+		var queryParameters = QueryHelpers.ParseQuery(uri.Query);
 		// Only the presence of the key matters here, so "?fromtemptoken" with no value still
 		// counts as a temp-token login.
-		var didLoginFromTempToken = queryParameters.TryGetValue("fromtemptoken", out var fromTempToken);
+		var didLoginFromTempToken = queryParameters.TryGetValue("fromtemptoken", out _);
 		// for non select role seiten we don't need to fetch the user again
 		if (!(didLoginFromTempToken || _appState.CurrentUser.Role == "PARENT" ||
 		      _appState.CurrentUser.Role == "EHEALTH_MANDATOR"))

@@ -167,8 +167,6 @@ namespace DorneNo.Web.Pages
                 PagedResult<Model.Message> messages = await FeedbackService.LoadMore(AppState.CurrentPatient.Insz, Berichten.Count, previouslyFetchedIds);
                 _hasMoreItems = messages.HasMore;
                 Berichten.AddRange(messages.Payload);
-
-                return;
             }
             catch (ServiceException)
             {

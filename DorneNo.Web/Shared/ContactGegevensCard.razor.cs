@@ -56,7 +56,7 @@ namespace DorneNo.Web.Shared
 
         /// <summary>
         /// Sequence numbers are fixed per source position, not per loop pass, so every contact
-        /// reuses 18–80. The renderer diffs by these numbers; they must stay constant and
+        /// reuses 18–79. The renderer diffs by these numbers; they must stay constant and
         /// increasing for a given position.
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)

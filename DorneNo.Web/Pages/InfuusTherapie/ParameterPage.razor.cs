@@ -62,37 +62,37 @@ namespace DorneNo.Web.Pages.InfuusTherapie
 
             foreach (var parameterTypeId in ids)
             {
-                var g = new ParameterGraphModel();
+                var parameterGraph = new ParameterGraphModel();
 
                 if (parameterTypeId == "2") continue;
 
                 if (parameterTypeId == "1")
                 {
-                    var values = ParametersTypes.SelectMany(x => x.Parameters.Where(c => c.ParameterType.Id == "2"));
-                    g.OnderdrukValues = values.Select(x => new ParameterGraphWaardes()
+                    var onderdrukValues = ParametersTypes.SelectMany(x => x.Parameters.Where(c => c.ParameterType.Id == "2"));
+                    parameterGraph.OnderdrukValues = onderdrukValues.Select(x => new ParameterGraphWaardes()
                     {
                         Date = x.Tijdstip,
                         Value = x.Waarde.ToString(),
                         Remark = x.Opmerking
                     }).ToList();
-                    g.Title = values.FirstOrDefault()?.ParameterType?.Omschrijving;
+                    parameterGraph.Title = onderdrukValues.FirstOrDefault()?.ParameterType?.Omschrijving;
                 }
                 var parameterValues = ParametersTypes.SelectMany(x => x.Parameters.Where(c => c.ParameterType.Id == parameterTypeId));
                 
-                g.ParameterValues = parameterValues.Select(x => new ParameterGraphWaardes()
+                parameterGraph.ParameterValues = parameterValues.Select(x => new ParameterGraphWaardes()
                 {
                     Date = x.Tijdstip,
                     Value = x.Waarde.ToString(),
                     Remark = x.Opmerking
                 }).ToList();
 
-                var parameter = parameterValues.FirstOrDefault()?.ParameterType;
-                g.Title = string.IsNullOrEmpty(g.Title) ? parameter.Omschrijving : parameter.Omschrijving + "/" + g.Title;
-                g.Unit = parameter.Eenheid;
+                var parameterType = parameterValues.FirstOrDefault()?.ParameterType;
+                parameterGraph.Title = string.IsNullOrEmpty(parameterGraph.Title) ? parameterType.Omschrijving : parameterType.Omschrijving + "/" + parameterGraph.Title;
+                parameterGraph.Unit = parameterType.Eenheid;
 
-                g.HasGraph = parameter?.Grafiek == null ? false : (bool)parameter.Grafiek;
+                parameterGraph.HasGraph = parameterType?.Grafiek ?? false;
 
-                Parameters.Add(g);
+                Parameters.Add(parameterGraph);
             }
         }
     }

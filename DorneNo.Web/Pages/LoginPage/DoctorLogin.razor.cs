@@ -283,7 +283,7 @@ public class DoctorLogin : ComponentBase
             // patients not yet shown. With two loaded patients A and B this gives "A;B;". The
             // string grows with every page.
             string exclusionIds = Patients.Select(c => c.Insz).Aggregate(String.Empty, (current, id) => current + id + ";");
-            // Requests up to 40 patients per page. The false argument is passed as it stands.
+            // Requests up to 40 patients per page; false asks for patients in care.
             var patients = await _patientService.PatientsList(40, exclusionIds, false);
             // A search run meanwhile has replaced the list, so this page is dropped.
             if (!String.IsNullOrWhiteSpace(SearchQuery))

@@ -306,7 +306,7 @@ public class StartPage : ComponentBase
         {
             if (!noRedirect)
             {
-                _navigation.NavigateTo($"/", false, false);
+                _navigation.NavigateTo("/", false, false);
                 IsAuthenticating = false;
             }
             return;
@@ -316,7 +316,7 @@ public class StartPage : ComponentBase
         {
             var ssinResult = await _mijnLorvirexApi.GetAuthenticationSsin();
             _appState.CurrentUser.Ssin = ssinResult.Ssin;
-            _navigation.NavigateTo($"/", false, false);
+            _navigation.NavigateTo("/", false, false);
             IsAuthenticating = false;
             return;
         }
@@ -388,7 +388,7 @@ public class StartPage : ComponentBase
         if (ssin != null)
         {
             _appState.CurrentUser.Ssin = ssin.Ssin;
-            _navigation.NavigateTo($"/?fromtemptoken=true", false, false);
+            _navigation.NavigateTo("/?fromtemptoken=true", false, false);
         }
         else
         {
@@ -431,7 +431,7 @@ public class StartPage : ComponentBase
                 if (isAdmin)
                 {
                     await JSRuntime.InvokeVoidAsync("redirectAfterTimeout", _navigation.BaseUri 
-                    + "login" + "?role=admin", tokens.ExpiresIn * 1000);
+                    + "login?role=admin", tokens.ExpiresIn * 1000);
                 }
                 else
                 {

@@ -16,7 +16,7 @@ namespace DorneNo.Web.Pages.ParameterPage
     public class AddParameterForm
     {
         /// <summary>
-        /// The description of the parameter.
+        /// The parametertype id chosen from the whitelist.
         /// </summary>
         [Required(ErrorMessageResourceType = typeof(AppResources),
         ErrorMessageResourceName = nameof(AppResources.GelieveEenWaardeTeSelecterenLabel))]
@@ -185,11 +185,11 @@ namespace DorneNo.Web.Pages.ParameterPage
             // Holds one entry for an ordinary parameter, or two entries (bovendruk, then
             // onderdruk) for blood pressure.
             var teDossierToegevoegdLijst = new List<ExterneParameter>();
-            var bloeddrukParameter = new ExterneParameter();
+            var onderdrukParameter = new ExterneParameter();
             // Tijdstip combines the date of DatumMeting with the hours and minutes of
             // TijdstipMeting, and the seconds are always ":00". For example, "2023-05-04" and
             // 14:37 give "2023-05-04T14:37:00".
-            ExterneParameter tijdstip = new()
+            ExterneParameter teDossierToegevoegd = new()
             {
                 Tijdstip = FormValues.DatumMeting.ToString("yyyy-MM-dd") + "T" +
                 FormValues.TijdstipMeting.ToString("HH:mm") + ":00",
@@ -197,30 +197,27 @@ namespace DorneNo.Web.Pages.ParameterPage
                 ParameterTypeId = FormValues.SelectedParameterWhitelist!,
                 Opmerking = FormValues.Opmerking
             };
-            // This is the same instance as tijdstip, not a copy, so setting Waarde here also
-            // changes tijdstip.
-            var teDossierToegevoegd = tijdstip;
 
 
             if (FormValues.SelectedParameterWhitelist == _bloeddrukParameterId)
             {
                 // Float ToString follows the current culture, so the decimal separator depends on
                 // the user's locale.
-                bloeddrukParameter.Waarde = FormValues.Onderdruk.ToString();
-                bloeddrukParameter.ParameterTypeId = _onderdrukParameterId;
-                bloeddrukParameter.Tijdstip = FormValues.DatumMeting.ToString("yyyy-MM-dd") + "T" +
+                onderdrukParameter.Waarde = FormValues.Onderdruk.ToString();
+                onderdrukParameter.ParameterTypeId = _onderdrukParameterId;
+                onderdrukParameter.Tijdstip = FormValues.DatumMeting.ToString("yyyy-MM-dd") + "T" +
                 FormValues.TijdstipMeting.ToString("HH:mm") + ":00";
                 // SelectedKwalificator has no Required attribute and may be null here, despite the
                 // null-forgiving operator.
-                bloeddrukParameter.KwalificatorTypeId = FormValues.SelectedKwalificator!;
-                bloeddrukParameter.Opmerking = FormValues.Opmerking;
+                onderdrukParameter.KwalificatorTypeId = FormValues.SelectedKwalificator!;
+                onderdrukParameter.Opmerking = FormValues.Opmerking;
                 teDossierToegevoegd.Waarde = FormValues.Bovendruk.ToString();
 
 
                 // Bovendruk is added first and onderdruk second; both carry the same timestamp,
                 // kwalificator and comment.
                 teDossierToegevoegdLijst.Add(teDossierToegevoegd);
-                teDossierToegevoegdLijst.Add(bloeddrukParameter);
+                teDossierToegevoegdLijst.Add(onderdrukParameter);
             }
             else
             {

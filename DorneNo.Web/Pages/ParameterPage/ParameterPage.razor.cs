@@ -295,7 +295,7 @@ namespace DorneNo.Web.Pages.ParameterPage
                 if (!Filter.Hoedanigheden.All(c => c.IsSelected == true))
                 {
                     hoedanigheden = Filter.Hoedanigheden?.Where(c => c.IsSelected == true)
-                        .Aggregate("", (current, bron) => current + "," + bron.Omschrijving) ?? string.Empty;
+                        .Aggregate("", (current, hoedanigheid) => current + "," + hoedanigheid.Omschrijving) ?? string.Empty;
                 }
             }
             return hoedanigheden;

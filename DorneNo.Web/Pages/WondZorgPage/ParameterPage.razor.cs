@@ -51,13 +51,13 @@ namespace DorneNo.Web.Pages.WondZorgPage
                     parameterGraph.ParameterValues = parameterValues.Select(x => new ParameterGraphWaardes { Date = x.Tijdstip, Value = x.Waarde.ToString(), Remark = x.Opmerking }).ToList();
 
                     // Titel som ska visas ovaför grafen får uppsamlingens första element i listan och dras av deras omsrkivning / Set the graph title 
-                    ParameterType ParameterTypeElement = parameterValues.FirstOrDefault()?.ParameterType;
+                    ParameterType parameterType = parameterValues.FirstOrDefault()?.ParameterType;
                     // Gives "description of 1/description of 2", for example "A/B" when the type
                     // "1" description is "A" and the type "2" description is "B".
-                    parameterGraph.Title = string.IsNullOrEmpty(parameterGraph.Title) ? ParameterTypeElement.Omschrijving : ParameterTypeElement.Omschrijving + "/" + parameterGraph.Title;
-                    parameterGraph.Unit = ParameterTypeElement.Eenheid;
+                    parameterGraph.Title = string.IsNullOrEmpty(parameterGraph.Title) ? parameterType.Omschrijving : parameterType.Omschrijving + "/" + parameterGraph.Title;
+                    parameterGraph.Unit = parameterType.Eenheid;
                     // An unset Grafiek counts as false, so the type is shown without a chart.
-                    parameterGraph.HasGraph = ParameterTypeElement?.Grafiek ?? false;
+                    parameterGraph.HasGraph = parameterType?.Grafiek ?? false;
 
                     // add graph model to collection
                     Parameters.Add(parameterGraph);
