@@ -95,7 +95,7 @@ namespace DorneNo.Web.Pages
                 OpenScoped(builder, 14, "div", "grid-right");
                 OpenScoped(builder, 17, "header");
                 OpenScoped(builder, 20, "h3");
-                builder.AddContent(23, (string)Translator["PromoHeader"]);
+                builder.AddContent(23, Translator["PromoHeader"]);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.AddContent(24, (MarkupString)Translator["PromoDescription"].ToString());
@@ -132,7 +132,7 @@ namespace DorneNo.Web.Pages
             builder.CloseElement();
 
             builder.OpenComponent<FloatingActionButton>(800);
-            builder.AddAttribute(801, "CurrentPageTitle", (string)Translator["StartPaginaMenu"]);
+            builder.AddAttribute(801, "CurrentPageTitle", Translator["StartPaginaMenu"]);
             builder.CloseComponent();
 
             builder.OpenComponent<Slidein>(810);
@@ -155,16 +155,16 @@ namespace DorneNo.Web.Pages
         private void AddCareCard(RenderTreeBuilder builder, int sequence)
         {
             var zorgen = _dossierPatient?.DossierForMainDivision.VoorgeschrevenZorgen;
-            string title = (string)Translator["HuidigeZorgenLabel"];
+            string title = Translator["HuidigeZorgenLabel"];
 
             OpenCard(builder, sequence, title);
             if (zorgen == null)
             {
-                AddListItem(builder, sequence + 16, (string)Translator[LoadingKey]);
+                AddListItem(builder, sequence + 16, Translator[LoadingKey]);
             }
             else if (zorgen.Length == 0)
             {
-                AddListItem(builder, sequence + 20, (string)Translator["GeenHuidigeZorgenLabel"]);
+                AddListItem(builder, sequence + 20, Translator["GeenHuidigeZorgenLabel"]);
             }
             else
             {
@@ -218,16 +218,16 @@ namespace DorneNo.Web.Pages
         private void AddDatedCard<T>(RenderTreeBuilder builder, int sequence, string titleKey, string emptyKey, string href,
             T[] items, Func<T, DateTime> date, Func<T, string> text)
         {
-            string title = (string)Translator[titleKey];
+            string title = Translator[titleKey];
 
             OpenCard(builder, sequence, title);
             if (items == null)
             {
-                AddListItem(builder, sequence + 16, (string)Translator[LoadingKey]);
+                AddListItem(builder, sequence + 16, Translator[LoadingKey]);
             }
             else if (items.Length == 0)
             {
-                AddListItem(builder, sequence + 20, (string)Translator[emptyKey]);
+                AddListItem(builder, sequence + 20, Translator[emptyKey]);
             }
             else
             {
@@ -253,10 +253,10 @@ namespace DorneNo.Web.Pages
         /// </summary>
         private void AddContactPersonCard(RenderTreeBuilder builder, int sequence)
         {
-            OpenCard(builder, sequence, (string)Translator["EersteContactPersoonLabel"]);
+            OpenCard(builder, sequence, Translator["EersteContactPersoonLabel"]);
             if (_primaryContactPersons == null || _primaryContactPersons.Length == 0)
             {
-                AddListItem(builder, sequence + 16, (string)Translator["GeenEersteContactPersoonLabel"]);
+                AddListItem(builder, sequence + 16, Translator["GeenEersteContactPersoonLabel"]);
             }
             else
             {
@@ -280,7 +280,7 @@ namespace DorneNo.Web.Pages
             if (_primaryContactPersons?.Length > 0)
             {
                 var contact = _primaryContactPersons[0];
-                string callLabel = (string)Translator["BelLabel"];
+                string callLabel = Translator["BelLabel"];
                 if (!string.IsNullOrWhiteSpace(contact.Gsm))
                 {
                     AddPhoneLink(builder, sequence + 32, contact.Gsm,
@@ -322,11 +322,11 @@ namespace DorneNo.Web.Pages
             OpenScoped(builder, sequence + 18, "ul");
             if (_departmentContacts == null)
             {
-                AddListItem(builder, sequence + 21, (string)Translator[LoadingKey]);
+                AddListItem(builder, sequence + 21, Translator[LoadingKey]);
             }
             else if (_departmentContacts.Length == 0)
             {
-                AddListItem(builder, sequence + 25, (string)Translator["GeenContactPersonenLabel"]);
+                AddListItem(builder, sequence + 25, Translator["GeenContactPersonenLabel"]);
             }
             else
             {
@@ -440,7 +440,7 @@ namespace DorneNo.Web.Pages
         
         protected override async System.Threading.Tasks.Task OnInitializedAsync()
         {
-            AppState.SetPageTitle((string)Translator["HomepageTitle"]);
+            AppState.SetPageTitle(Translator["HomepageTitle"]);
 
             // A missing or unparsable setting leaves hasMobileApp false, so the promo and the app
             // prompt stay hidden.
@@ -453,7 +453,7 @@ namespace DorneNo.Web.Pages
             PartnerIcon = $"Assets/partners/{huidigeKlant}/Icon.png";
 
             // Set before the login check so the label exists even if navigation is pending.
-            ContactgegevensLabel = $"{(string)Translator["ContactgegevensLabel"]} {huidigeKlant}";
+            ContactgegevensLabel = $"{Translator["ContactgegevensLabel"]} {huidigeKlant}";
 
             // Without a user, the page forces a full reload to the login page and loads no
             // dossier.
@@ -490,8 +490,8 @@ namespace DorneNo.Web.Pages
                     // is marked as shown at once, so it is never checked again.
                     if (Info?.IsAndroid == true || Info?.IsIPad == true || Info?.IsIPhone == true || Info?.IsIPadPro == true)
                     {
-                        if (await _dialogService.Confirm((string)Translator["AppDownloaden"],
-                           (string)Translator["AppBeschikbaar"], new ConfirmOptions() { OkButtonText = ((string)Translator["JaLabel"]), CancelButtonText = ((string)Translator["NeeLabel"]) }) == true)
+                        if (await _dialogService.Confirm(Translator["AppDownloaden"],
+                           Translator["AppBeschikbaar"], new ConfirmOptions() { OkButtonText = Translator["JaLabel"], CancelButtonText = Translator["NeeLabel"] }) == true)
                         {
                             // Only a "yes" marks the message as shown. Declining leaves it
                             // unmarked, but the render count keeps it from being offered again.

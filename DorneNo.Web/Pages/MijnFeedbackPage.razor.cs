@@ -66,7 +66,7 @@ namespace DorneNo.Web.Pages
                     builder.AddAttribute(7, ScopeAttribute);
                     builder.OpenElement(8, "p");
                     builder.AddAttribute(9, ScopeAttribute);
-                    builder.AddContent(10, (string)translator["GeenFeedbackLabel"]);
+                    builder.AddContent(10, translator["GeenFeedbackLabel"]);
                     builder.CloseElement();
                     builder.CloseElement();
                 }

@@ -100,7 +100,7 @@ public class ObservatiePage : ComponentBase
         builder.CloseElement();
 
         builder.OpenComponent<FloatingActionButton>(18);
-        builder.AddAttribute(19, "CurrentPageTitle", (string)translator["ObservatiesLabel"]);
+        builder.AddAttribute(19, "CurrentPageTitle", translator["ObservatiesLabel"]);
         builder.CloseComponent();
 
         builder.OpenComponent<Slidein>(20);
@@ -108,7 +108,7 @@ public class ObservatiePage : ComponentBase
         builder.AddAttribute(22, "TargetedLink", "reageeronitem");
         // The format string gets the observation label and the chosen description, which stays
         // empty until a feedback icon has been clicked.
-        builder.AddAttribute(23, "HeaderText", string.Format((string)translator["ReageerOmschrijving"], (string)translator["ObservatieLabel"], ObservatieToCommentOn.Omschrijving));
+        builder.AddAttribute(23, "HeaderText", string.Format(translator["ReageerOmschrijving"], translator["ObservatieLabel"], ObservatieToCommentOn.Omschrijving));
         builder.AddAttribute(24, "ChildContent", (RenderFragment)(slideinBuilder =>
         {
             slideinBuilder.OpenComponent<Shared.ReageerKnop.ReageerKnop>(0);
@@ -211,8 +211,8 @@ public class ObservatiePage : ComponentBase
                 // the icon opens the reaction panel.
                 builder.AddAttribute(28, "href", "#reageeronitem");
                 builder.AddAttribute(29, "tabindex", "0");
-                builder.AddAttribute(30, "aria-label", (string)translator["FeedbackTitelLabel"]);
-                builder.AddAttribute(31, "title", (string)translator["FeedbackTitelLabel"]);
+                builder.AddAttribute(30, "aria-label", translator["FeedbackTitelLabel"]);
+                builder.AddAttribute(31, "title", translator["FeedbackTitelLabel"]);
                 builder.AddAttribute(32, "ChildContent", (RenderFragment)(iconBuilder => iconBuilder.AddMarkupContent(0, FeedbackIcon)));
                 builder.CloseComponent();
                 builder.CloseElement();

@@ -50,7 +50,7 @@ public class UitZorg : ComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<FloatingActionButton>(3);
-        builder.AddAttribute(4, "CurrentPageTitle", (string)translator["UitZorgMenu"]);
+        builder.AddAttribute(4, "CurrentPageTitle", translator["UitZorgMenu"]);
         builder.CloseComponent();
     }
 

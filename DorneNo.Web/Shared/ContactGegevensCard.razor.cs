@@ -121,7 +121,7 @@ namespace DorneNo.Web.Shared
                     builder.OpenElement(32, "label");
                     builder.AddAttribute(33, "for", "IsVertrouwensPersoon" + item.Insz);
                     builder.AddAttribute(34, Scope);
-                    builder.AddContent(35, (string)translator["HeefttoegangtotuwgegevensLabel"]);
+                    builder.AddContent(35, translator["HeefttoegangtotuwgegevensLabel"]);
                     builder.CloseElement();
                     builder.AddMarkupContent(36, "\r\n                        ");
                     builder.OpenElement(37, "input");
@@ -147,7 +147,7 @@ namespace DorneNo.Web.Shared
                     builder.OpenElement(44, "p");
                     builder.AddAttribute(45, "class", "remark");
                     builder.AddAttribute(46, Scope);
-                    builder.AddContent(47, (string)translator["OpmerkingenLabel"]);
+                    builder.AddContent(47, translator["OpmerkingenLabel"]);
                     builder.AddContent(48, ": ");
                     builder.AddContent(49, item?.Opmerking);
                     builder.CloseElement();

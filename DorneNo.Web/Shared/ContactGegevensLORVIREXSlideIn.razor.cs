@@ -74,7 +74,7 @@ namespace DorneNo.Web.Shared
                 builder.OpenElement(12, "a");
                 builder.AddAttribute(13, "href", mapsLink);
                 builder.AddAttribute(14, "target", "_blank");
-                builder.AddAttribute(15, "aria-label", (string)translator["AdresLabel"]);
+                builder.AddAttribute(15, "aria-label", translator["AdresLabel"]);
                 builder.AddAttribute(16, Scope);
                 builder.AddMarkupContent(17, AddressIcon);
                 builder.OpenElement(18, "span");
@@ -178,7 +178,7 @@ namespace DorneNo.Web.Shared
             {
                 builder.OpenElement(66, "p");
                 builder.AddAttribute(67, Scope);
-                builder.AddContent(68, (string)translator["GeenContactPersonenLabel"]);
+                builder.AddContent(68, translator["GeenContactPersonenLabel"]);
                 builder.CloseElement();
             }
         }

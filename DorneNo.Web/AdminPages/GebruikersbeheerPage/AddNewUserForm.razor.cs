@@ -47,7 +47,7 @@ public class AddNewUserForm : ComponentBase
         builder.AddAttribute(4, CssScope);
         builder.OpenElement(5, "h3");
         builder.AddAttribute(6, CssScope);
-        builder.AddContent(7, (string)translator["NieuweGebruikerToevoegenLabel"]);
+        builder.AddContent(7, translator["NieuweGebruikerToevoegenLabel"]);
         builder.CloseElement();
         builder.CloseElement();
 
@@ -70,12 +70,12 @@ public class AddNewUserForm : ComponentBase
             formBuilder.OpenElement(18, "label");
             formBuilder.AddAttribute(19, "for", "insz");
             formBuilder.AddAttribute(20, CssScope);
-            formBuilder.AddContent(21, (string)translator["INSZLabel"]);
+            formBuilder.AddContent(21, translator["INSZLabel"]);
             formBuilder.CloseElement();
             formBuilder.OpenElement(23, "div");
             formBuilder.AddAttribute(24, CssScope);
             formBuilder.OpenComponent<InputText>(25);
-            formBuilder.AddAttribute(26, "aria-label", (string)translator["INSZLabel"]);
+            formBuilder.AddAttribute(26, "aria-label", translator["INSZLabel"]);
             formBuilder.AddAttribute(27, "type", "text");
             formBuilder.AddAttribute(28, "id", "insz");
             formBuilder.AddAttribute(29, "Value", UserForm.Insz);
@@ -92,12 +92,12 @@ public class AddNewUserForm : ComponentBase
             formBuilder.OpenElement(36, "label");
             formBuilder.AddAttribute(37, "for", "naam");
             formBuilder.AddAttribute(38, CssScope);
-            formBuilder.AddContent(39, (string)translator["NaamLabel"]);
+            formBuilder.AddContent(39, translator["NaamLabel"]);
             formBuilder.CloseElement();
             formBuilder.OpenElement(41, "div");
             formBuilder.AddAttribute(42, CssScope);
             formBuilder.OpenComponent<InputText>(43);
-            formBuilder.AddAttribute(44, "aria-label", (string)translator["NaamLabel"]);
+            formBuilder.AddAttribute(44, "aria-label", translator["NaamLabel"]);
             formBuilder.AddAttribute(45, "type", "text");
             formBuilder.AddAttribute(46, "id", "naam");
             formBuilder.AddAttribute(47, "Value", UserForm.Naam);
@@ -112,12 +112,12 @@ public class AddNewUserForm : ComponentBase
             formBuilder.OpenElement(54, "label");
             formBuilder.AddAttribute(55, "for", "voornaam");
             formBuilder.AddAttribute(56, CssScope);
-            formBuilder.AddContent(57, (string)translator["VoornaamLabel"]);
+            formBuilder.AddContent(57, translator["VoornaamLabel"]);
             formBuilder.CloseElement();
             formBuilder.OpenElement(59, "div");
             formBuilder.AddAttribute(60, CssScope);
             formBuilder.OpenComponent<InputText>(61);
-            formBuilder.AddAttribute(62, "aria-label", (string)translator["VoornaamLabel"]);
+            formBuilder.AddAttribute(62, "aria-label", translator["VoornaamLabel"]);
             formBuilder.AddAttribute(63, "type", "text");
             formBuilder.AddAttribute(64, "id", "voornaam");
             formBuilder.AddAttribute(65, "Value", UserForm.Voornaam);
@@ -131,7 +131,7 @@ public class AddNewUserForm : ComponentBase
 
             formBuilder.OpenElement(72, "label");
             formBuilder.AddAttribute(73, CssScope);
-            formBuilder.AddContent(74, (string)translator["GebruikersrollenLabel"]);
+            formBuilder.AddContent(74, translator["GebruikersrollenLabel"]);
             formBuilder.CloseElement();
             formBuilder.OpenElement(76, "div");
             formBuilder.AddAttribute(77, "class", "checkboxes");
@@ -174,9 +174,9 @@ public class AddNewUserForm : ComponentBase
             formBuilder.OpenElement(97, "button");
             formBuilder.AddAttribute(98, "type", "submit");
             formBuilder.AddAttribute(99, "class", "btn btn-primary");
-            formBuilder.AddAttribute(100, "aria-label", (string)translator["VerzendenLabel"]);
+            formBuilder.AddAttribute(100, "aria-label", translator["VerzendenLabel"]);
             formBuilder.AddAttribute(101, CssScope);
-            formBuilder.AddContent(102, (string)translator["VerzendenLabel"]);
+            formBuilder.AddContent(102, translator["VerzendenLabel"]);
             formBuilder.CloseElement();
 
             formBuilder.CloseElement();

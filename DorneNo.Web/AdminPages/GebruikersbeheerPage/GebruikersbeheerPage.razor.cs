@@ -45,9 +45,9 @@ public class GebruikersbeheerPage : ComponentBase
         builder.AddAttribute(4, CssScope);
         builder.OpenElement(5, "h3");
         builder.AddAttribute(6, CssScope);
-        builder.AddContent(7, (string)translator["GebruikersVoorLabel"]);
+        builder.AddContent(7, translator["GebruikersVoorLabel"]);
         builder.AddContent(8, " ");
-        builder.AddContent(9, (string)translator["LORVIREXLabel"]);
+        builder.AddContent(9, translator["LORVIREXLabel"]);
         builder.AddContent(10, " ");
         // Empty until a division is chosen; the first render runs before the redirect to the login.
         builder.AddContent(11, AppState.CurrentDivision?.FullName);
@@ -61,19 +61,19 @@ public class GebruikersbeheerPage : ComponentBase
         builder.AddAttribute(17, CssScope);
         builder.OpenElement(18, "strong");
         builder.AddAttribute(19, CssScope);
-        builder.AddContent(20, (string)translator["NaamLabel"]);
+        builder.AddContent(20, translator["NaamLabel"]);
         builder.CloseElement();
         builder.OpenElement(22, "strong");
         builder.AddAttribute(23, CssScope);
-        builder.AddContent(24, (string)translator["VoornaamLabel"]);
+        builder.AddContent(24, translator["VoornaamLabel"]);
         builder.CloseElement();
         builder.OpenElement(26, "strong");
         builder.AddAttribute(27, CssScope);
-        builder.AddContent(28, (string)translator["GebruikersrollenLabel"]);
+        builder.AddContent(28, translator["GebruikersrollenLabel"]);
         builder.CloseElement();
         builder.OpenElement(30, "strong");
         builder.AddAttribute(31, CssScope);
-        builder.AddContent(32, (string)translator["ActieLabel"]);
+        builder.AddContent(32, translator["ActieLabel"]);
         builder.CloseElement();
         builder.CloseElement();
 
@@ -121,7 +121,7 @@ public class GebruikersbeheerPage : ComponentBase
                         // entry.
                         listBuilder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveAdmin(admin)));
                         listBuilder.AddAttribute(65, CssScope);
-                        listBuilder.AddContent(66, (string)translator["VerwijderenLabel"]);
+                        listBuilder.AddContent(66, translator["VerwijderenLabel"]);
                         listBuilder.CloseElement();
                         listBuilder.CloseElement();
                         listBuilder.CloseElement();
@@ -135,7 +135,7 @@ public class GebruikersbeheerPage : ComponentBase
 
             contentBuilder.OpenElement(68, "li");
             contentBuilder.AddAttribute(69, CssScope);
-            contentBuilder.AddContent(70, (string)translator["GeenGegevensBeschikbaarLabel"]);
+            contentBuilder.AddContent(70, translator["GeenGegevensBeschikbaarLabel"]);
             contentBuilder.CloseElement();
         }));
         builder.CloseComponent();

@@ -104,7 +104,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
             builder.AddAttribute(4, ScopeAttribute);
             builder.OpenElement(5, "h3");
             builder.AddAttribute(6, ScopeAttribute);
-            builder.AddContent(7, (string)translator["ConfiguratieToegangsrechtenLabel"]);
+            builder.AddContent(7, translator["ConfiguratieToegangsrechtenLabel"]);
             builder.CloseElement();
             builder.CloseElement();
 
@@ -144,10 +144,10 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
                 builder.OpenElement(23, "button");
                 builder.AddAttribute(24, "type", "button");
                 builder.AddAttribute(25, "class", "btn btn-primary submitbtn");
-                builder.AddAttribute(26, "aria-label", (string)translator["WijzigingenOpslaanLabel"]);
+                builder.AddAttribute(26, "aria-label", translator["WijzigingenOpslaanLabel"]);
                 builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, UpdateAccessRights));
                 builder.AddAttribute(28, ScopeAttribute);
-                builder.AddContent(29, (string)translator["WijzigingenOpslaanLabel"]);
+                builder.AddContent(29, translator["WijzigingenOpslaanLabel"]);
                 builder.CloseElement();
             }
 
@@ -182,7 +182,7 @@ namespace DorneNo.Web.AdminPages.Toegangsrechten
                 builder.AddAttribute(6, ScopeAttribute);
                 builder.OpenElement(7, "td");
                 builder.AddAttribute(8, ScopeAttribute);
-                builder.AddContent(9, (string)translator["GeenGegevensBeschikbaarLabel"]);
+                builder.AddContent(9, translator["GeenGegevensBeschikbaarLabel"]);
                 builder.CloseElement();
                 builder.CloseElement();
             }

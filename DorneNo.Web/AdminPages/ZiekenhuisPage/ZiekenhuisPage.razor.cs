@@ -257,7 +257,7 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
                     // captures its own row.
                     builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Edit(ziekenhuis)));
                     builder.AddAttribute(36, CssScope);
-                    builder.AddContent(37, (string)translator["EditLabel"]);
+                    builder.AddContent(37, translator["EditLabel"]);
                     builder.CloseElement();
                     builder.CloseElement();
                 }
@@ -288,7 +288,7 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
                 builder.AddAttribute(92, "class", "btn btn-outline-warning");
                 builder.AddAttribute(93, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearEdit));
                 builder.AddAttribute(94, CssScope);
-                builder.AddContent(95, (string)translator["AnnuleerLabel"]);
+                builder.AddContent(95, translator["AnnuleerLabel"]);
                 builder.CloseElement();
             }
             else
@@ -302,9 +302,9 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
             builder.OpenElement(100, "button");
             builder.AddAttribute(101, "type", "submit");
             builder.AddAttribute(102, "class", "btn btn-primary");
-            builder.AddAttribute(103, "aria-label", (string)translator["VerzendenLabel"]);
+            builder.AddAttribute(103, "aria-label", translator["VerzendenLabel"]);
             builder.AddAttribute(104, CssScope);
-            builder.AddContent(105, (string)translator["VerzendenLabel"]);
+            builder.AddContent(105, translator["VerzendenLabel"]);
             builder.CloseElement();
             builder.CloseElement();
         }
@@ -315,7 +315,7 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
             builder.OpenElement(sequence + 4, "div");
             builder.AddAttribute(sequence + 5, CssScope);
             builder.OpenComponent<InputText>(sequence + 6);
-            builder.AddAttribute(sequence + 7, "aria-label", (string)translator[labelKey]);
+            builder.AddAttribute(sequence + 7, "aria-label", translator[labelKey]);
             builder.AddAttribute(sequence + 8, "type", "text");
             builder.AddAttribute(sequence + 9, "id", id);
             builder.AddAttribute(sequence + 10, "Value", value);
@@ -332,7 +332,7 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
             builder.OpenElement(sequence + 4, "div");
             builder.AddAttribute(sequence + 5, CssScope);
             builder.OpenComponent<InputDate<DateTime?>>(sequence + 6);
-            builder.AddAttribute(sequence + 7, "aria-label", (string)translator[labelKey]);
+            builder.AddAttribute(sequence + 7, "aria-label", translator[labelKey]);
             builder.AddAttribute(sequence + 8, "id", id);
             builder.AddAttribute(sequence + 9, "Value", value);
             builder.AddAttribute(sequence + 10, "ValueChanged", EventCallback.Factory.Create(this, setValue));
@@ -347,7 +347,7 @@ namespace DorneNo.Web.AdminPages.ZiekenhuisPage
             builder.OpenElement(sequence, "label");
             builder.AddAttribute(sequence + 1, "for", id);
             builder.AddAttribute(sequence + 2, CssScope);
-            builder.AddContent(sequence + 3, (string)translator[labelKey]);
+            builder.AddContent(sequence + 3, translator[labelKey]);
             builder.CloseElement();
         }
 
