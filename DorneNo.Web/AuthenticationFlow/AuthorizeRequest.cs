@@ -1,5 +1,4 @@
 using IdentityModel.Client;
-using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Browser;
 
 namespace DorneNo.Web.AuthenticationFlow

@@ -2,20 +2,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Blazored.Toast.Services;
-using IdentityModel.OidcClient;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.Shared;
 using DorneNo.Web.Shared.LoadingIndicator;
 using DorneNo.Web.wwwroot.Resources;
-using Sve.Blazor.InfiniteScroll;
 
 namespace DorneNo.Web.Pages;
 

@@ -5,7 +5,6 @@ using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.Shared;

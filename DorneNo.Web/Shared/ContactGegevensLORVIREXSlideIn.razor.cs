@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using DorneNo.Web.wwwroot.Resources;

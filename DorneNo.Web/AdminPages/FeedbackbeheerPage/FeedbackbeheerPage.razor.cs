@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
 using System;

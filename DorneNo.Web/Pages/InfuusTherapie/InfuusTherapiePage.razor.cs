@@ -8,10 +8,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Services;
 using DorneNo.Web.Common;
-using DorneNo.Web.Pages.InfuusTherapie;
 using DorneNo.Web.Shared.LoadingIndicator;
 using DorneNo.Web.wwwroot.Resources;
 

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using DorneNo.Model;
-using DorneNo.Repositories;
 using DorneNo.Web.Shared.GraphAndTableComponent;
 using DorneNo.Web.wwwroot.Resources;
 using System.Collections.Generic;

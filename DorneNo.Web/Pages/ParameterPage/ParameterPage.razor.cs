@@ -9,7 +9,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 
 using DorneNo.Model;
-using DorneNo.Model.Common;
 using DorneNo.Repositories;
 using DorneNo.Services;
 using DorneNo.Web.Common;

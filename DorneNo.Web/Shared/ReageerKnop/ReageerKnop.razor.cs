@@ -1,5 +1,4 @@
 using Blazored.Toast.Services;
-using BlazorDownloadFile;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Configuration;
